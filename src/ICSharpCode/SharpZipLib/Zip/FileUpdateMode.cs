@@ -1,0 +1,17 @@
+namespace ICSharpCode.SharpZipLib.Zip
+{
+	/// <summary>
+	/// Defines how file updating is performed.
+	/// </summary>
+	public enum FileUpdateMode
+	{
+		/// <summary>
+		/// Perform all updates on temporary files ensuring that the original file is saved.
+		/// </summary>
+		Safe,
+		/// <summary>
+		/// Update the archive directly, which is faster but less safe.
+		/// </summary>
+		Direct,
+	}
+}
