@@ -2,11 +2,12 @@ public static class Constants {
     public const string debugPassword = "DEBUG_PASSWORD";
 
     //URL
-    public const string serverUrl = "https://game.example/api/actions";
-    public const string ftpServer = "ftp://game.example";
+    // The three server addresses take the environment variable of the same name when it is set.
+    public static readonly string serverUrl = System.Environment.GetEnvironmentVariable("serverUrl") ?? "https://game.example/api/actions";
+    public static readonly string ftpServer = System.Environment.GetEnvironmentVariable("ftpServer") ?? "ftp://game.example";
     public const string ftpUser = "game_user";
     public const string ftpPass = "FTP_PASSWORD";
-    public const string tracksResourcesUrl = "http://game.example/track";
+    public static readonly string tracksResourcesUrl = System.Environment.GetEnvironmentVariable("tracksResourcesUrl") ?? "http://game.example/track";
     /// <summary>
     /// An empty value here is a valid constant for callers to check.
     /// </summary>

@@ -32,6 +32,11 @@ public static class FileUtility
             img.sprite = sprite;
         }
     }
+    public static void setPictureFromFile(object picture, string filePath)
+    {
+        setPictureFromFile<object>(picture, filePath);
+    }
+
     public static void setAudioSourceFromFile(AudioSource audioSource, string filePath)
     {
         if (!System.IO.File.Exists(filePath))

@@ -10,7 +10,7 @@ public class HttpConnection : MonoBehaviour
 
     public GameObject loadingWheel;
 
-    private string url = "https://game.example/api/actions";
+    private string url = Constants.serverUrl;
     private GameObject loadingWheelClone;
 
     private string createChecksum(string action, Dictionary<string, string> parameters)
@@ -91,7 +91,7 @@ public class HttpConnection : MonoBehaviour
         }
 
         string errorMessage;
-        FTP ftpClient = new FTP("ftp://game.example", "FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+        FTP ftpClient = new FTP(Constants.ftpServer, "FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
 
         errorMessage = ftpClient.upload(uploadPictureName, uploadPicturePath);
 
