@@ -14,11 +14,17 @@ public class Game {
     private readonly StringWriter output = new StringWriter();
     private readonly Host host;
 
-    public Game() {
+    /// <summary>
+    /// A first launch ends in the general intro; otherwise the intro is skipped to the menu.
+    /// </summary>
+    public Game(bool firstLaunch = false) {
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("persistentDataPath", dataPath);
         host = new Host(output);
         host.Start();
+        if (!firstLaunch) {
+            Run("IntroUI videoCameraSkipButtonPressed");
+        }
     }
 
     public string Output {
@@ -31,6 +37,31 @@ public class Game {
             host.Run(command);
         }
         return output.ToString().Substring(start);
+    }
+
+    /// <summary>
+    /// Registers a profile from the profile scene, opens the mailed validation link and comes back
+    /// to the menu through the profile scene, which then reads the validated state.
+    /// </summary>
+    public string Register(string nickName, string password, string email) {
+        string text = Run("MenuUI profileButtonClicked", "ProfileUI registerButtonClicked", "type nickNameInputField " + nickName,
+            "type passwordInputField " + password, "type emailInputField " + email, "ProfileUI validateButtonClicked", "Message OKButtonClicked", "Message OKButtonClicked");
+        Open(MailLink(email));
+        return text + Run("ProfileUI menuButtonClicked", "MenuUI profileButtonClicked", "ProfileUI menuButtonClicked");
+    }
+
+    /// <summary>
+    /// The link of the last mail sent to that address, opened as a browser would.
+    /// </summary>
+    public static string MailLink(string email) {
+        string mail = GameFixture.mails.FindLast(m => m.Contains(email));
+        return Regex.Match(mail, @"http://\S+/(validate|reset)/[0-9a-f]+").Value;
+    }
+
+    public static string Open(string url) {
+        using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient()) {
+            return client.GetStringAsync(url).Result;
+        }
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 extern alias gameServer;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -18,6 +19,7 @@ public class GameFixture : IDisposable {
     public static readonly string root = Path.Combine(Path.GetTempPath(), "gametests-" + Environment.ProcessId);
     public static readonly string ftpRoot = Path.Combine(root, "ftp");
     public static int serverPort;
+    public static readonly List<string> mails = new List<string>();
     private readonly Microsoft.AspNetCore.Builder.WebApplication server;
     private readonly Process ftp;
 
@@ -28,6 +30,7 @@ public class GameFixture : IDisposable {
         Environment.SetEnvironmentVariable("serverUrl", "http://127.0.0.1:" + serverPort + "/api/actions");
         Environment.SetEnvironmentVariable("tracksResourcesUrl", "http://127.0.0.1:" + serverPort + "/track");
         Environment.SetEnvironmentVariable("ftpServer", "ftp://127.0.0.1:" + ftpPort);
+        GameServer.mail += mail => mails.Add(mail);
         server = GameServer.Start(serverPort, Path.Combine(repo(), "stubs", "server", "tracks"));
         ftp = Process.Start(new ProcessStartInfo("/usr/bin/python3", $"-m pyftpdlib -i 127.0.0.1 -p {ftpPort} -w -d {ftpRoot} -u FTP_USER_PLACEHOLDER -P FTP_PASSWORD_PLACEHOLDER") { RedirectStandardError = true, RedirectStandardOutput = true });
         ftp.BeginErrorReadLine();
