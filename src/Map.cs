@@ -688,10 +688,10 @@ public class Map : MonoBehaviour {
 			Player.instance.setScore (Player.instance.getScore() + trackData.help.revealMapScorePenalty);
 			setInfo ();
 
-			// Indices are clamped at 0 before the search for the next visible POI. The route is
-			// drawn from the current POI's point to that one.
-			int currentIndex = Math.Max(Player.instance.getPoiCurrent (), 0);
-			for (int i=currentIndex; i<poiArray.Length;i++) {
+			// The route is drawn from the last visited POI's point (index clamped at 0) to the
+			// next visible POI.
+			int currentIndex = Math.Max(Player.instance.getPoiCurrent () - 1, 0);
+			for (int i=Player.instance.getPoiCurrent (); i<poiArray.Length;i++) {
 				if (!Manager.instance.poiDataArray [i].general.hidden) {
 					drawRouteToNextPOIAlphaMapTexture (currentIndex, i);
 					break;

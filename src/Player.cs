@@ -54,7 +54,7 @@ public class Player {
     }
 
     public bool isPasswordReady() {
-        return PlayerPrefs.GetInt(Constants.passwordReady, 0) == 1;
+        return PlayerPrefs.GetInt(Constants.passwordReady, 1) == 1;
     }
 
     public void setPasswordReady(int passwordReady) {

@@ -363,12 +363,12 @@ public class Scene : MonoBehaviour {
                     if (mediaData.title == null) {
                         sceneUI.explanationTitle.SetActive(false);
                         // #49 text start up top
-                        RectTransform textRectTransform = sceneUI.explanationTextObject.GetComponentInChildren<Image>().GetComponent<RectTransform>();
+                        RectTransform textRectTransform = sceneUI.explanationTextObject.GetComponentInChildren<Image>(true).GetComponent<RectTransform>();
                         textRectTransform.localPosition = new Vector3(0f, -9, 0f);
                         textRectTransform.sizeDelta = new Vector2(textRectTransform.sizeDelta.x, 465);
                     }
                     else {
-                        sceneUI.explanationTitle.GetComponentInChildren<Text>().text = mediaData.title;
+                        sceneUI.explanationTitle.GetComponentInChildren<Text>(true).text = mediaData.title;
                         sceneUI.explanationTitle.SetActive(true);
                     }
                     sceneUI.explanationTextObject.SetActive(true);
@@ -379,12 +379,12 @@ public class Scene : MonoBehaviour {
                     if (mediaData.title == null) {
                         sceneUI.explanationTitle.SetActive(false);
                         // #49 text start up top
-                        RectTransform textRectTransform = sceneUI.explanationImageObject.GetComponentInChildren<Image>().GetComponent<RectTransform>();
+                        RectTransform textRectTransform = sceneUI.explanationImageObject.GetComponentInChildren<Image>(true).GetComponent<RectTransform>();
                         textRectTransform.localPosition = new Vector3(0f, -9, 0f);
                         textRectTransform.sizeDelta = new Vector2(textRectTransform.sizeDelta.x, 465);
                     }
                     else {
-                        sceneUI.explanationTitle.GetComponentInChildren<Text>().text = mediaData.title;
+                        sceneUI.explanationTitle.GetComponentInChildren<Text>(true).text = mediaData.title;
                         sceneUI.explanationTitle.SetActive(true);
                     }
                     sceneUI.explanationImageObject.SetActive(true);

@@ -27,6 +27,16 @@ public class Game {
         }
     }
 
+    /// <summary>
+    /// Launches the game again on the same data folder, as reopening the app does.
+    /// </summary>
+    public string Restart() {
+        int start = output.GetStringBuilder().Length;
+        Environment.SetEnvironmentVariable("persistentDataPath", dataPath);
+        host.Start();
+        return output.ToString().Substring(start);
+    }
+
     public string Output {
         get { return output.ToString(); }
     }

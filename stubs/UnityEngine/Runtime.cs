@@ -36,6 +36,8 @@ namespace UnityEngine
         static readonly List<Object> toDestroy = new List<Object>();
         static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static string pendingScene;
+        // An async load (LoadSceneAsync) takes effect one frame later than LoadScene, so what the old scene shows while it loads (a loading screen) is drawn once.
+        static int loadFrame;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static void Reset(string persistentDataPath, string streamingAssetsPath)
@@ -96,7 +98,7 @@ namespace UnityEngine
             RunCoroutines(true);
             inEndOfFrame = false;
             ProcessDestroys();
-            if (pendingScene != null) LoadNow(pendingScene);
+            if (pendingScene != null && frame >= loadFrame) LoadNow(pendingScene);
             Input.EndFrame();
         }
 
@@ -182,6 +184,7 @@ namespace UnityEngine
         internal static void RequestLoad(string name, AsyncOperation op)
         {
             pendingScene = name;
+            loadFrame = op != null ? frame + 1 : frame;
             if (op != null) pendingOps.Add(op);
         }
 

@@ -43,6 +43,10 @@ public class Host {
         // A previous run's Manager is gone with its objects.
         Manager.instance = null;
         Engine.Reset(Path.GetFullPath(data), Path.GetFullPath(assets));
+        // gps=off in the environment: the phone's location is turned off before the launch.
+        if (Environment.GetEnvironmentVariable("gps") == "off") {
+            Input.location.isEnabledByUser = false;
+        }
         Scenes.Reset();
         Engine.buildScene = Scenes.Build;
         loads = -1;
@@ -140,6 +144,10 @@ public class Host {
     void Step() {
         Engine.Frame();
         CheckScene();
+        // What the screen shows while an async load is pending (a loading screen).
+        if (Engine.sceneLoadPending) {
+            Report(false);
+        }
     }
 
     void CheckScene() {

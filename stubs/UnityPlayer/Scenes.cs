@@ -66,7 +66,10 @@ public static class Scenes {
         switch (sceneName) {
             case "splash":
                 Obj("SplashUI", null, typeof(Canvas), typeof(SplashUI));
-                Obj("Manager", null, typeof(Manager), typeof(LocationService), typeof(AudioSource));
+                // The menu music: a looping clip (a minute of silence).
+                AudioSource music = Obj("Manager", null, typeof(Manager), typeof(LocationService), typeof(AudioSource)).GetComponent<AudioSource>();
+                music.clip = AudioClip.Create("music", 60 * 8000, 1, 8000, false);
+                music.loop = true;
                 break;
             case "menu":
                 MainCamera(typeof(Menu), typeof(HttpConnection), typeof(LoadingScene));
@@ -98,10 +101,10 @@ public static class Scenes {
                 Obj("MovieVideoPlane", null, typeof(VideoPlayer), typeof(AudioSource), typeof(MeshRenderer));
                 break;
             case "map":
-                // The map plane (mesh 1 x 0 x 1) lies in x,z and is turned to face the camera, so its bounds' x,y are its scale's x,z.
+                // The map is Unity's plane (mesh 10 x 0 x 10) in x,z, turned to face the camera, so its bounds' x,y are 10 times its scale's x,z.
                 GameObject map = Obj("Map", null, typeof(MeshRenderer), typeof(GPSMap), typeof(Map));
                 map.transform.rotation = Quaternion.Euler(-90, 0, 0);
-                map.GetComponent<MeshRenderer>().meshSize = new Vector3(1, 0, 1);
+                map.GetComponent<MeshRenderer>().meshSize = new Vector3(10, 0, 10);
                 MapUI mapUI = Obj("MapUI", null, typeof(Canvas), typeof(MapUI)).GetComponent<MapUI>();
                 mapUI.canvas = mapUI.GetComponent<Canvas>();
                 mapUI.infoProgressionImage = Bar("infoProgressionImage", Ensure(mapUI, "infoCanvas").transform);
