@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityPlayer;
 
@@ -47,6 +48,14 @@ public class Game {
             host.Run(command);
         }
         return output.ToString().Substring(start);
+    }
+
+    /// <summary>
+    /// A value as PlayerPrefs keeps it in its file ("i:3", "s:text"), or null when not set.
+    /// </summary>
+    public string Saved(string key) {
+        JsonElement prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(dataPath, "PlayerPrefs.json"))).RootElement;
+        return prefs.TryGetProperty(key, out JsonElement value) ? value.GetString() : null;
     }
 
     /// <summary>

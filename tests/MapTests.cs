@@ -56,10 +56,6 @@ public class MapTests {
         return line.Substring("text MapUI/gpsText: ".Length).Split(' ').Select(float.Parse).ToArray();
     }
 
-    static string Saved(Game game, string key) {
-        return JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Path.Combine(game.dataPath, "PlayerPrefs.json")))[key];
-    }
-
     // The fog written on leaving, as alpha values (x, y from the bottom left, as the game indexes it).
     static int[,] Fog(Game game) {
         Texture2D texture = new Texture2D(2, 2);
@@ -110,7 +106,7 @@ public class MapTests {
         Continue(game, "46.2028 6.1428");
         game.Run("MapUI menuButtonClicked");
         Assert.Equal(fog, Fog(game));
-        Assert.Equal("i:4", Saved(game, "traceSize"));
+        Assert.Equal("i:4", game.Saved("traceSize"));
     }
 
     [Fact]
@@ -132,7 +128,7 @@ public class MapTests {
         Assert.DoesNotContain("scene:", walk);
 
         Assert.Contains("text SceneUI/sceneCanvas/sceneName: La cathédrale", game.Run("gps 46.2034 6.1434"));
-        Assert.Equal("i:1", Saved(game, "poiCurrent"));
+        Assert.Equal("i:1", game.Saved("poiCurrent"));
     }
 
     [Fact]
@@ -181,9 +177,12 @@ public class MapTests {
         Assert.DoesNotContain("message:", again);
 
         Assert.Contains("text MapUI/infoCanvas/infoScore: Score: -35", game.Run("MapUI infoButtonClicked"));
-        Assert.Equal("i:-35", Saved(game, "score"));
-        // The revealed route is cleared in the fog (saved on opening the info) around the cathedral.
-        Assert.InRange(Fog(game)[85, 87], 0, 50);
+        Assert.Equal("i:-35", game.Saved("score"));
+        // The revealed route is cleared in the fog (saved on opening the info) from the fountain to
+        // the cathedral.
+        int[,] fog = Fog(game);
+        Assert.InRange(fog[85, 87], 0, 50);
+        Assert.InRange(fog[64, 68], 0, 50);
     }
 
     [Fact]
@@ -201,7 +200,7 @@ public class MapTests {
         Assert.Equal(250f, Camera.main.orthographicSize);
         game.Run("pinch 200");
         Assert.Equal(250f, Camera.main.orthographicSize);
-        Assert.Equal("f:250", Saved(game, "zoom"));
+        Assert.Equal("f:250", game.Saved("zoom"));
 
         game.Run("MapUI menuButtonClicked");
         Continue(game, near);
@@ -231,7 +230,7 @@ public class MapTests {
         Player.instance.setPoiCurrent(5);
         game.Run("Message OKButtonClicked", "MapUI endMenuButtonClicked");
         Assert.Contains("text SceneUI/sceneCanvas/sceneName: Le chemin de ronde", Continue(game, tour));
-        Assert.Equal("i:5", Saved(game, "poiCurrent"));
+        Assert.Equal("i:5", game.Saved("poiCurrent"));
     }
 
     [Fact]
@@ -242,7 +241,7 @@ public class MapTests {
         Assert.Contains("text MapUI/infoCanvas/infoNextPoi: Prochain poste:\nLa tour", game.Run("MapUI infoButtonClicked"));
         // Walking to the next shown point skips the hidden one.
         Assert.Contains("text SceneUI/sceneCanvas/sceneName: La tour", game.Run("gps " + tour));
-        Assert.Equal("i:3", Saved(game, "poiCurrent"));
+        Assert.Equal("i:3", game.Saved("poiCurrent"));
 
         Player.instance.setPoiCurrent(2);
         game.Run("SceneUI menuButtonClicked");

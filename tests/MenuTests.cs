@@ -14,11 +14,6 @@ public class MenuTests {
     const string loading = "text loadingScreen(Clone)/loadingScreenText: Chargement...";
     const string edited = "message: Désolé, le parcours a été édité sans autorisation. La clé ne correspond pas. [OK]";
 
-    static string Pref(Game game, string key) {
-        JsonElement prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.dataPath, "PlayerPrefs.json"))).RootElement;
-        return prefs.TryGetProperty(key, out JsonElement value) ? value.GetString() : null;
-    }
-
     static bool MusicPlaying() {
         return Manager.instance.GetComponent<AudioSource>().isPlaying;
     }
@@ -71,19 +66,19 @@ public class MenuTests {
         TapDebugZones(game);
         game.Run("type debugPasswordInputField DEBUG_PASSWORD_PLACEHOLDER", "MenuUI debugPasswordButtonClicked", "MenuUI switchDebugModeButtonClicked",
             "type poiInputField 3", "MenuUI continueButtonClicked", "Message cancelButtonClicked");
-        Assert.Equal("i:3", Pref(game, "poiCurrent"));
+        Assert.Equal("i:3", game.Saved("poiCurrent"));
 
         string text = game.Run("MenuUI newGameButtonClicked");
         Assert.Contains("message: Sans profil, il n'est pas possible de sauvegarder la partie en ligne.\nAttention, cela va écraser vos données locales.\nCommencez une nouvelle partie? [OK/Annuler]", text);
         game.Run("Message cancelButtonClicked");
-        Assert.Equal("i:3", Pref(game, "poiCurrent"));
+        Assert.Equal("i:3", game.Saved("poiCurrent"));
 
         text = game.Run("MenuUI newGameButtonClicked", "Message OKButtonClicked");
 
         Assert.Contains("scene: intro\nlog: video " + game.dataPath + "/Track/POI/data/video/intro1.mp4", text);
-        Assert.Equal("i:0", Pref(game, "poiCurrent"));
-        Assert.Equal("i:0", Pref(game, "score"));
-        Assert.Equal("i:0", Pref(game, "traceSize"));
+        Assert.Equal("i:0", game.Saved("poiCurrent"));
+        Assert.Equal("i:0", game.Saved("score"));
+        Assert.Equal("i:0", game.Saved("traceSize"));
         Assert.False(MusicPlaying());
     }
 
@@ -127,7 +122,7 @@ public class MenuTests {
             "ProfileUI resetPasswordButtonClicked", "Message OKButtonClicked", "Message OKButtonClicked");
         Game.Open(Game.MailLink("menu.unvalidated@example.org"));
         game.Run("ProfileUI menuButtonClicked", "MenuUI profileButtonClicked", "ProfileUI menuButtonClicked");
-        Assert.Equal("i:0", Pref(game, "passwordReady"));
+        Assert.Equal("i:0", game.Saved("passwordReady"));
         Assert.Contains("message: Mot-de-passe non-validé\nCommencez une nouvelle partie? [OK/Annuler]", game.Run("MenuUI newGameButtonClicked"));
         game.Run("Message cancelButtonClicked");
         Assert.Contains("message: Pas de partie enregistrée en local.", game.Run("MenuUI continueButtonClicked"));
@@ -146,13 +141,13 @@ public class MenuTests {
         string text = game.Run("type poiInputField 50", "MenuUI continueButtonClicked");
 
         Assert.Contains("message: Sans profil, il n'est pas possible de sauvegarder la partie en ligne.\nContinuer la partie? [OK/Annuler]", text);
-        Assert.Equal("i:7", Pref(game, "poiCurrent"));
+        Assert.Equal("i:7", game.Saved("poiCurrent"));
         text = game.Run("Message OKButtonClicked");
         Assert.Contains(loading + "\nscene: map", text);
         // Below zero the field gives point 0, so no local game.
         game.Run("MapUI menuButtonClicked", "type poiInputField -3");
         Assert.Contains("message: Pas de partie enregistrée en local.", game.Run("MenuUI continueButtonClicked"));
-        Assert.Equal("i:0", Pref(game, "poiCurrent"));
+        Assert.Equal("i:0", game.Saved("poiCurrent"));
     }
 
     [Fact]
@@ -210,7 +205,7 @@ public class MenuTests {
         Game game = new Game(true);
         Assert.Contains("scene: menu\n", game.Output);
         Assert.EndsWith("scene: intro\nlog: video " + Application.streamingAssetsPath + "/intro.mp4\n", game.Output);
-        Assert.Equal("i:0", Pref(game, "firstLaunch"));
+        Assert.Equal("i:0", game.Saved("firstLaunch"));
         Assert.Contains("scene: menu", game.Run(videoLength));
         Assert.True(MusicPlaying());
 

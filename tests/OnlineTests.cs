@@ -12,11 +12,6 @@ using Xunit;
 [Collection("game")]
 public class OnlineTests {
 
-    static string Pref(Game game, string key) {
-        JsonElement prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.dataPath, "PlayerPrefs.json"))).RootElement;
-        return prefs.TryGetProperty(key, out JsonElement value) ? value.GetString() : null;
-    }
-
     // The last value the text at that path was shown with.
     static string Shown(string output, string path) {
         MatchCollection shown = Regex.Matches(output, "^text " + Regex.Escape(path) + ": (.*)$", RegexOptions.Multiline);
@@ -82,7 +77,7 @@ public class OnlineTests {
         Assert.Contains(ask, game.Restart());
         // Declined: not asked again in this launch.
         Assert.DoesNotContain(ask, game.Run(cancel, toProfile, fromProfile));
-        Assert.Equal("s:0.9", Pref(game, "trackVersion"));
+        Assert.Equal("s:0.9", game.Saved("trackVersion"));
 
         Assert.Contains(ask, game.Restart());
         string update = game.Run(ok);
@@ -90,7 +85,7 @@ public class OnlineTests {
         Assert.Contains("text TrackUI/trackSelectedText: Parcours sélectionné : Bord du lac", update);
         Assert.Contains(Told("Parcours mis à jour."), update);
         Assert.DoesNotContain("trackButton(Clone)", update);
-        Assert.Equal("s:1.0", Pref(game, "trackVersion"));
+        Assert.Equal("s:1.0", game.Saved("trackVersion"));
     }
 
     [Fact]
@@ -126,8 +121,8 @@ public class OnlineTests {
 
         string registered = game.Run(ok);
         Assert.Contains("message: Merci pour votre enregistrement.\n", registered);
-        Assert.Equal("s:" + name, Pref(game, "nickName"));
-        Assert.Equal("s:" + StringUtility.encode("abcd"), Pref(game, "password"));
+        Assert.Equal("s:" + name, game.Saved("nickName"));
+        Assert.Equal("s:" + StringUtility.encode("abcd"), game.Saved("password"));
         Assert.Contains("Profil " + name + " validé.", Game.Open(Game.MailLink(name + "@example.org")));
 
         // The same nickname again is refused by the server.
@@ -160,7 +155,7 @@ public class OnlineTests {
         Assert.Contains("message: Login réussi. ", game.Run(ok));
         Assert.Contains("scene: menu", game.Run(ok));
         // Changing profile dropped the local progress.
-        Assert.Equal("i:0", Pref(game, "score"));
+        Assert.Equal("i:0", game.Saved("score"));
     }
 
     [Fact]
@@ -183,7 +178,7 @@ public class OnlineTests {
         string saved = game.Run(validate);
         Assert.Contains(Told("Nouveau mot-de-passe enregistré. Merci."), saved);
         Assert.Equal("Profil validé", Shown(saved, validatedText));
-        Assert.Equal("s:" + StringUtility.encode("newpass1"), Pref(game, "password"));
+        Assert.Equal("s:" + StringUtility.encode("newpass1"), game.Saved("password"));
         Assert.Contains("scene: menu", game.Run(ok));
     }
 
@@ -198,7 +193,7 @@ public class OnlineTests {
         Assert.Equal("Profil non-validé", Shown(game.Run(fromProfile, toProfile), validatedText));
         Game.Open(Game.MailLink(email));
         Assert.Equal("Profil validé", Shown(game.Run(fromProfile, toProfile), validatedText));
-        Assert.Equal("i:1", Pref(game, "validated"));
+        Assert.Equal("i:1", game.Saved("validated"));
 
         game.Run(fromProfile, "offline", toProfile);
         Assert.DoesNotContain(validatedText, game.Run("screen"));
@@ -233,7 +228,7 @@ public class OnlineTests {
         Assert.False(overlay.enabled);
         Assert.Contains("text TrackUI/trackSelectedText: Parcours sélectionné : Vieille ville", done);
         Assert.Contains(Told("Parcours prêt!"), done);
-        Assert.Equal("s:1", Pref(game, "trackID"));
+        Assert.Equal("s:1", game.Saved("trackID"));
         // The zip came with its key, which matches.
         Assert.True(Manager.instance.trackHashValidated);
 
@@ -241,11 +236,11 @@ public class OnlineTests {
         Player.instance.setPoiCurrent(3);
         Assert.Contains("message: Ce parcours est déjà téléchargé.", game.Run(ok, "click Vieille ville"));
         Assert.Contains(Told("Parcours prêt!"), game.Run(ok));
-        Assert.Equal("i:3", Pref(game, "poiCurrent"));
+        Assert.Equal("i:3", game.Saved("poiCurrent"));
         Assert.Contains("message: Attention, vous allez perdre votre progression actuelle locale", game.Run(ok, "click Bord du lac"));
         Assert.Contains("Parcours sélectionné : Bord du lac", game.Run(ok));
-        Assert.Equal("i:0", Pref(game, "poiCurrent"));
-        Assert.Equal("s:2", Pref(game, "trackID"));
+        Assert.Equal("i:0", game.Saved("poiCurrent"));
+        Assert.Equal("s:2", game.Saved("trackID"));
     }
 
     [Fact]
@@ -273,10 +268,10 @@ public class OnlineTests {
 
         Assert.Contains(ask, game.Run(ok, toTrack, resume));
         Assert.Contains("message: Données du parcours téléchargées.", game.Run(ok));
-        Assert.Equal("i:25", Pref(game, "score"));
-        Assert.Equal("i:2", Pref(game, "poiCurrent"));
-        Assert.Equal("s:1.5,20", Pref(game, "traceX"));
-        Assert.Equal("i:2", Pref(game, "loadTrace"));
+        Assert.Equal("i:25", game.Saved("score"));
+        Assert.Equal("i:2", game.Saved("poiCurrent"));
+        Assert.Equal("s:1.5,20", game.Saved("traceX"));
+        Assert.Equal("i:2", game.Saved("loadTrace"));
     }
 
     [Fact]

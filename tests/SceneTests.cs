@@ -56,11 +56,6 @@ public class SceneTests {
         return text + game.Run("click OK");
     }
 
-    static string Saved(Game game, string key) {
-        string json = File.ReadAllText(Path.Combine(game.dataPath, "PlayerPrefs.json"));
-        return JsonSerializer.Deserialize<Dictionary<string, string>>(json)[key];
-    }
-
     static T Part<T>(string name) where T : Component {
         return GameObject.Find(name).GetComponent<T>();
     }
@@ -169,7 +164,7 @@ public class SceneTests {
         Assert.Contains("questionChoice1/Text: XIIe siècle", Dialog(game));
         Assert.Contains("scoreText: +20", game.Run("click XIIe siècle"));
         Assert.Contains("Exact, au XIIe siècle!", Dialog(game));
-        Assert.Equal("i:15", Saved(game, "score"));
+        Assert.Equal("i:15", game.Saved("score"));
     }
 
     [Fact]
@@ -180,8 +175,8 @@ public class SceneTests {
         Dialog(game);
         Assert.Contains("scoreText: -5", game.Run("click XIXe siècle"));
         Assert.Contains("Non, c'était au XIIe siècle.", Dialog(game));
-        Assert.Equal("i:-10", Saved(game, "score"));
-        Assert.Equal("i:2", Saved(game, "poiCurrent"));
+        Assert.Equal("i:-10", game.Saved("score"));
+        Assert.Equal("i:2", game.Saved("poiCurrent"));
 
         game = AtPoi(6);
         string question = Dialog(game);
@@ -192,7 +187,7 @@ public class SceneTests {
         Assert.Contains("Non, elle a été posée en 1850.", after);
         Assert.Contains("eventText: Parcours terminé! Bravo!", after);
         Assert.DoesNotContain("questionText", after);
-        Assert.Equal("i:-5", Saved(game, "score"));
+        Assert.Equal("i:-5", game.Saved("score"));
     }
 
     [Fact]
@@ -245,7 +240,7 @@ public class SceneTests {
         Assert.Contains("log: puzzle\n1 2 3\n4 5 6\n7 8 .", solved);
         Assert.Contains("scoreText: +15", solved);
         Assert.Contains("La carte est reconstituée.", game.Run("wait 2"));
-        Assert.Equal("i:15", Saved(game, "score"));
+        Assert.Equal("i:15", game.Saved("score"));
     }
 
     [Fact]
@@ -256,10 +251,10 @@ public class SceneTests {
         string linked = Dialog(game);
         Assert.Contains("log: Analytics Scene Opened Track=1, POI=106", linked);
         Assert.DoesNotContain("scene: map", linked);
-        Assert.Equal("i:5", Saved(game, "poiCurrent"));
+        Assert.Equal("i:5", game.Saved("poiCurrent"));
 
         Assert.Contains("scene: menu", game.Run("SceneUI menuButtonClicked"));
-        Assert.Equal("i:5", Saved(game, "poiCurrent"));
+        Assert.Equal("i:5", game.Saved("poiCurrent"));
     }
 
     [Fact]
@@ -268,7 +263,7 @@ public class SceneTests {
         Dialog(game);
         game.Run("click >", "click >", "click >", "click >", "click OK");
         Assert.Contains("scene: map", Dialog(game));
-        Assert.Equal("i:1", Saved(game, "poiCurrent"));
+        Assert.Equal("i:1", game.Saved("poiCurrent"));
 
         game.Run("gps " + poiGps[1]);
         Dialog(game);
