@@ -25,7 +25,6 @@ namespace UnityEngine
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-        public int GetInstanceID() { return GetHashCode(); }
         internal Object ShallowClone() { return (Object)MemberwiseClone(); }
 
         public static void Destroy(Object obj) { Engine.Destroy(obj); }
@@ -45,10 +44,6 @@ namespace UnityEngine
             }
             return (T)original.ShallowClone();
         }
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return Engine.allObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        }
     }
 
     public sealed class GameObject : Object
@@ -61,14 +56,8 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Transform transform { get { return rectTransform; } }
-        public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         // Every transform is a RectTransform instance; it counts as one only once a UI component is added.
         internal GameObject(string name, bool addToScene)
         {
@@ -99,8 +88,6 @@ namespace UnityEngine
             active = value;
             if (!was && activeInHierarchy) Engine.OnActivated(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         // Self first, then children depth-first; inactive subtrees are skipped unless includeInactive.
         internal IEnumerable<GameObject> Descendants(bool includeInactive)
@@ -172,14 +159,12 @@ namespace UnityEngine
         {
             return Engine.SceneObjects(false).Where(g => g.tag == tag).ToArray();
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
     }
 
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
         // UI components make their object's transform a RectTransform.
@@ -187,15 +172,10 @@ namespace UnityEngine
         // Deep-copies engine-owned state after Instantiate (fields are already remapped).
         internal virtual void AfterClone() { }
 
-        public bool CompareTag(string t) { return gameObject.tag == t; }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return gameObject.GetComponent(t); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -219,7 +199,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return lp; } set { lp = value; } }
         public Quaternion localRotation { get { return lr; } set { lr = value; } }
         public Vector3 localScale { get { return ls; } set { ls = value; } }
-        public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { lr = Quaternion.Euler(value); } }
         public Vector3 position
         {
             get { return parentT == null ? lp : parentT.TransformPoint(lp); }
@@ -233,15 +212,10 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         // Product of the scales up the chain (rotation is ignored).
         public Vector3 lossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Transform parent { get { return parentT; } set { SetParent(value); } }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -290,7 +264,6 @@ namespace UnityEngine
             return new Vector3(Div(q.x, ls.x, 0), Div(q.y, ls.y, 0), Div(q.z, ls.z, 0));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo); }
@@ -333,11 +306,6 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
         // The size comes from sizeDelta alone (anchors are not stretched).
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
     }

@@ -8,7 +8,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { Alpha8 = 1, RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -64,12 +64,6 @@ namespace UnityEngine
             new ImageWriter().WritePng(Rgba(), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
             return ms.ToArray();
         }
-        public byte[] EncodeToJPG(int quality = 75)
-        {
-            var ms = new MemoryStream();
-            new ImageWriter().WriteJpg(Rgba(), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms, quality);
-            return ms.ToArray();
-        }
 
         public Color GetPixel(int x, int y)
         {
@@ -87,34 +81,19 @@ namespace UnityEngine
             Color32 c = color;
             data[i] = c.r; data[i + 1] = c.g; data[i + 2] = c.b; data[i + 3] = c.a;
         }
-        public Color[] GetPixels()
-        {
-            var result = new Color[w * h];
-            for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) result[y * w + x] = GetPixel(x, y);
-            return result;
-        }
-        public Color32[] GetPixels32() { return GetPixels().Select(c => (Color32)c).ToArray(); }
-        public void SetPixels(Color[] colors)
-        {
-            for (int i = 0; i < Math.Min(colors.Length, w * h); i++) SetPixel(i % w, i / w, colors[i]);
-        }
-        public void SetPixels32(Color32[] colors) { SetPixels(colors.Select(c => (Color)c).ToArray()); }
         public byte[] GetRawTextureData() { return (byte[])data.Clone(); }
         public void LoadRawTextureData(byte[] bytes) { Buffer.BlockCopy(bytes, 0, data, 0, Math.Min(bytes.Length, data.Length)); }
-        public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
         }
     }
 
@@ -130,7 +109,6 @@ namespace UnityEngine
             foreach (var kv in source.colors) colors[kv.Key] = kv.Value;
         }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetTexture(string name, Texture value) { textures[name] = value; }
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
         public void SetColor(string name, Color value) { colors[name] = value; }
@@ -142,10 +120,7 @@ namespace UnityEngine
         Material[] mats = { new Material() };
         public bool enabled { get; set; } = true;
         public Material material { get { return mats[0]; } set { mats[0] = value; } }
-        public Material sharedMaterial { get { return mats[0]; } set { mats[0] = value; } }
         public Material[] materials { get { return mats; } set { mats = value; } }
-        public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         internal virtual Vector3 LocalSize { get { return Vector3.one; } }
         // World box: the rotated (lossyScale x local size) box, axis-aligned, around the position.
         public Bounds bounds
@@ -176,8 +151,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         internal override Vector3 LocalSize
         {
             get { return sprite == null ? Vector3.zero : new Vector3(sprite.rect.width / sprite.pixelsPerUnit, sprite.rect.height / sprite.pixelsPerUnit, 0); }
@@ -187,11 +160,7 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = Color.black;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         // The first active, enabled camera tagged "MainCamera".
@@ -215,18 +184,13 @@ namespace UnityEngine
 
     public struct Ray
     {
-        Vector3 dir;
         public Vector3 origin { get; set; }
-        public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-        public Vector3 GetPoint(float distance) { return origin + dir * distance; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
@@ -262,7 +226,7 @@ namespace UnityEngine
                 if (d < best && d <= maxDistance)
                 {
                     best = d;
-                    hitInfo = new RaycastHit { collider = b, distance = d, point = new Vector3(o.x, o.y, o.z + d) };
+                    hitInfo = new RaycastHit { collider = b };
                 }
             }
             return hitInfo.collider != null;
@@ -299,7 +263,6 @@ namespace UnityEngine
     public static class ScreenCapture
     {
         // The file is written at the end of the frame: a blank PNG of a tenth of the screen size.
-        public static void CaptureScreenshot(string filename) { CaptureScreenshot(filename, 1); }
         public static void CaptureScreenshot(string filename, int superSize)
         {
             Engine.screenshots.Add(filename);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch
     {
@@ -11,20 +11,16 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319
+        Escape = 27
     }
 
     public enum TouchScreenKeyboardType
     {
-        Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress, Social = 9, Search = 10
+        EmailAddress = 7
     }
 
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
@@ -33,10 +29,6 @@ namespace UnityEngine
     {
         public float latitude { get; internal set; }
         public float longitude { get; internal set; }
-        public float altitude { get; internal set; }
-        public float horizontalAccuracy { get; internal set; }
-        public float verticalAccuracy { get; internal set; }
-        public double timestamp { get; internal set; }
     }
 
     // GPS: Stopped until Start(), Initializing for one simulated second, then Running (Failed if disabled by the user).
@@ -57,22 +49,17 @@ namespace UnityEngine
             }
         }
         public LocationInfo lastData { get { return data; } }
-        public void Start() { Start(10f, 10f); }
-        public void Start(float desiredAccuracyInMeters) { Start(desiredAccuracyInMeters, 10f); }
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
         {
             if (started) return;
             started = true;
             startTime = Engine.now;
         }
-        public void Stop() { started = false; }
         // Host: the device's position.
         public void SetPosition(float latitude, float longitude)
         {
             data.latitude = latitude;
             data.longitude = longitude;
-            data.horizontalAccuracy = 5f;
-            data.timestamp = Engine.now;
         }
     }
 
@@ -80,8 +67,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; }
         public float magneticHeading { get; set; }
-        public float trueHeading { get; set; }
-        public float headingAccuracy { get; set; } = 5f;
     }
 
     public class Gyroscope
@@ -99,13 +84,11 @@ namespace UnityEngine
         public static LocationService location { get; private set; } = new LocationService();
         public static Compass compass { get; private set; } = new Compass();
         public static Gyroscope gyro { get; private set; } = new Gyroscope();
-        public static bool multiTouchEnabled { get; set; } = true;
 
         public static int touchCount { get { return currentTouches.Length; } }
         public static Touch[] touches { get { return (Touch[])currentTouches.Clone(); } }
         public static Touch GetTouch(int index) { return currentTouches[index]; }
         public static bool GetKeyDown(KeyCode key) { return currentKeys.Contains(key); }
-        public static bool GetKey(KeyCode key) { return currentKeys.Contains(key); }
 
         public static void SetTouches(params Touch[] touches) { pendingTouches = touches ?? new Touch[0]; }
         public static void PressKey(KeyCode key) { pendingKeys.Add(key); }

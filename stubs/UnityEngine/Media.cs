@@ -23,12 +23,6 @@ namespace UnityEngine
             Array.Copy(values, 0, data, start, Math.Max(0, Math.Min(values.Length, data.Length - start)));
             return true;
         }
-        public bool GetData(float[] values, int offsetSamples)
-        {
-            int start = offsetSamples * channels;
-            Array.Copy(data, start, values, 0, Math.Max(0, Math.Min(values.Length, data.Length - start)));
-            return true;
-        }
     }
 
     // Plays for the clip's length of simulated time (or forever when looping).
@@ -40,38 +34,26 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; }
         public bool isPlaying
         {
             get { return playing && clip != null && (loop || Engine.now - startTime < clip.length / Math.Max(Math.Abs(pitch), 0.01f)); }
         }
         public void Play() { playing = true; startTime = Engine.now; }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip oneShot) { }
     }
 
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear }
 
     public sealed class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped { get { return !isPlaying; } }
-        public bool isEmitting { get { return isPlaying; } }
         public void Play() { isPlaying = true; }
-        public void Play(bool withChildren) { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Stop(bool withChildren) { isPlaying = false; }
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void Clear() { }
     }
 
     public class AnimationClip : Object
     {
         public float length { get; private set; }
-        public AnimationClip() { }
         // Stand-in extra: a clip of that name and length.
         public AnimationClip(string name, float length) { this.name = name; this.length = length; }
     }
@@ -84,9 +66,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int shortNameHash { get; internal set; }
-        public int fullPathHash { get { return shortNameHash; } }
-        public float normalizedTime { get; internal set; }
-        public bool IsName(string name) { return Animator.StringToHash(name) == shortNameHash; }
     }
 
     // States by name. SetTrigger("sceneXTrigger") enters "SceneX"; CrossFade/Play enter the named state;
@@ -116,18 +95,15 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { Enter(stateName); }
-        public void Play(string stateName, int layer) { Enter(stateName); }
         public void CrossFade(string stateName, float normalizedTransitionDuration) { Enter(stateName); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Enter(stateName); }
         public void SetTrigger(string name)
         {
             string s = name.EndsWith("Trigger") ? name.Substring(0, name.Length - "Trigger".Length) : name;
             if (s.Length > 0) Enter(char.ToUpperInvariant(s[0]) + s.Substring(1));
         }
-        public void ResetTrigger(string name) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { shortNameHash = StringToHash(currentState), normalizedTime = (float)(Engine.now - enteredAt) };
+            return new AnimatorStateInfo { shortNameHash = StringToHash(currentState) };
         }
 
         void Enter(string state)
@@ -157,23 +133,17 @@ namespace UnityEngine
         {
             get { return new[] { new WebCamDevice { name = "Back Camera" }, new WebCamDevice { name = "Front Camera", isFrontFacing = true } }; }
         }
-        public WebCamTexture() : this(devices[0].name, 640, 480, 30) { }
-        public WebCamTexture(string deviceName) : this(deviceName, 640, 480, 30) { }
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
-            this.deviceName = deviceName; this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight; this.requestedFPS = requestedFPS;
+            this.requestedWidth = requestedWidth; this.requestedHeight = requestedHeight;
         }
-        public string deviceName { get; set; }
         public int requestedWidth { get; set; }
         public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
         public override int width { get { return played ? requestedWidth : 16; } }
         public override int height { get { return played ? requestedHeight : 16; } }
         public void Play() { isPlaying = played = true; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public Color32[] GetPixels32() { return new Color32[width * height]; }
     }
 }
 
@@ -191,8 +161,6 @@ namespace UnityEngine.Video
         public string url { get; set; }
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
-        public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; }
         public void Prepare()
         {
             isPrepared = true;
@@ -205,7 +173,6 @@ namespace UnityEngine.Video
             if (!Engine.videos.Any(v => ReferenceEquals(v, this))) Engine.videos.Add(this);
             Engine.Log("video " + url);
         }
-        public void Pause() { isPlaying = false; }
         public void Stop()
         {
             isPlaying = isPrepared = false;

@@ -23,7 +23,6 @@ namespace UnityEngine
         public static string activeSceneName { get; private set; } = "";
         public static bool building { get; private set; }
         public static bool sceneLoadPending { get { return pendingScene != null; } }
-        public static int frameCount { get { return frame; } }
         public static IEnumerable<GameObject> allObjects { get { return SceneObjects(true).ToList(); } }
 
         internal static double now;
@@ -62,12 +61,6 @@ namespace UnityEngine
 
         // A root GameObject kept outside any scene: a template for Instantiate.
         public static GameObject Prefab(string name) { return new GameObject(name, false) { prefabRoot = true }; }
-
-        public static void RunFor(float seconds)
-        {
-            int n = (int)Math.Ceiling(seconds / frameTime - 1e-4);
-            for (int i = 0; i < n; i++) Frame();
-        }
 
         public static void Frame()
         {
@@ -393,15 +386,6 @@ namespace UnityEngine
             Engine.Step(c);
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) Engine.Kill(routine); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Engine.coroutines.Where(c => c.routine == routine).ToList()) Engine.Kill(c);
-        }
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this).ToList()) Engine.Kill(c);
-        }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -430,40 +414,23 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0.9f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time
     {
-        public static float time { get { return (float)Engine.now; } }
         public static float deltaTime { get { return Engine.frameTime; } }
         public static float smoothDeltaTime { get { return Engine.frameTime; } }
-        public static float fixedDeltaTime { get { return Engine.frameTime; } }
-        public static float unscaledDeltaTime { get { return Engine.frameTime; } }
-        public static float realtimeSinceStartup { get { return (float)Engine.now; } }
-        public static int frameCount { get { return Engine.frame; } }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Debug
     {
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
         public static void LogError(object message) { Engine.Log("Error: " + message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogException(Exception exception) { Engine.Report(exception); }
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-        public bool isLoaded { get { return true; } }
-    }
 
     // Loads take effect at the end of the frame.
     public static class SceneManager
@@ -475,6 +442,5 @@ namespace UnityEngine.SceneManagement
             Engine.RequestLoad(sceneName, op);
             return op;
         }
-        public static Scene GetActiveScene() { return new Scene { name = Engine.activeSceneName }; }
     }
 }

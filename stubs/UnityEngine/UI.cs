@@ -10,7 +10,6 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         internal override bool IsUI { get { return true; } }
-        public int sortingOrder { get; set; }
     }
 
     public sealed class CanvasRenderer : Component
@@ -20,7 +19,6 @@ namespace UnityEngine
         public void SetAlpha(float alpha) { color.a = alpha; }
         public float GetAlpha() { return color.a; }
         public void SetColor(Color c) { color = c; }
-        public Color GetColor() { return color; }
     }
 }
 
@@ -43,8 +41,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
         internal override UnityEventBase CloneFor(IDictionary<object, object> map)
         {
@@ -58,8 +54,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in calls.ToArray()) a(arg0); }
         internal override UnityEventBase CloneFor(IDictionary<object, object> map)
         {
@@ -84,7 +78,6 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
-        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -93,22 +86,16 @@ namespace UnityEngine.UI
     {
         string value = "";
         public virtual string text { get { return value; } set { this.value = value ?? ""; } }
-        public int fontSize { get; set; } = 14;
-        public bool supportRichText { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
     }
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
         public Graphic targetGraphic { get; set; }
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
     }
 
     public class Button : Selectable
@@ -141,8 +128,6 @@ namespace UnityEngine.UI
         public Graphic placeholder { get; set; }
         public TouchScreenKeyboardType keyboardType { get; set; }
         public bool shouldHideMobileInput { get; set; }
-        public int characterLimit { get; set; }
-        public bool isFocused { get { return false; } }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
     }
@@ -151,13 +136,10 @@ namespace UnityEngine.UI
     {
         float v;
         public float value { get { return v; } set { v = Mathf.Clamp01(value); } }
-        public float size { get; set; } = 0.2f;
     }
 
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
-        public float horizontalNormalizedPosition { get; set; }
     }
 }

@@ -71,7 +71,6 @@ public class Host {
             switch (args[0]) {
                 case "quit": finished = true; return;
                 case "screen": Report(true); return;
-                case "tree": Tree(); return;
                 case "wait": seconds = Number(args[1]); break;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), args[1], true)); break;
                 case "touch": Touch(Number(args[1]), Number(args[2]), 0); break;
@@ -291,12 +290,5 @@ public class Host {
         }
         shownTexts = texts;
         shownMessages = messages;
-    }
-
-    // Every active object with its components (a debugging aid).
-    void Tree() {
-        foreach (GameObject g in Active()) {
-            Print(PathOf(g.transform) + " [" + string.Join(", ", g.GetComponents<Component>().Where(c => !(c is Transform)).Select(c => c.GetType().Name)) + "]");
-        }
     }
 }
