@@ -126,7 +126,7 @@ public class Player {
     }
 
     /// <summary>
-    /// Null when no game was ever played; after setTraceData(null) an empty trace.
+    /// Null before any track was downloaded; after setTraceData(null) an empty trace.
     /// </summary>
     public TraceData getTraceData() {
         if (!PlayerPrefs.HasKey(Constants.traceSize)) {
@@ -160,8 +160,6 @@ public class Player {
         setPoiCurrent(0);
         setScore(0);
         setLoadTrace(0);
-        PlayerPrefs.DeleteKey(Constants.traceSize);
-        PlayerPrefs.DeleteKey(Constants.traceX);
-        PlayerPrefs.DeleteKey(Constants.traceY);
+        setTraceData(null);
     }
 }

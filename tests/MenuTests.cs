@@ -148,6 +148,14 @@ public class MenuTests {
         game.Run("MapUI menuButtonClicked", "type poiInputField -3");
         Assert.Contains("message: Pas de partie enregistrée en local.", game.Run("MenuUI continueButtonClicked"));
         Assert.Equal("i:0", game.Saved("poiCurrent"));
+
+        // Right after a download no game was played, yet the map gets a trace to walk on.
+        game = new Game();
+        game.DownloadTrack("Bord du lac");
+        TapDebugZones(game);
+        game.Run("type debugPasswordInputField DEBUG_PASSWORD_PLACEHOLDER", "MenuUI debugPasswordButtonClicked", "MenuUI switchDebugModeButtonClicked",
+            "type poiInputField 1", "MenuUI continueButtonClicked");
+        Assert.DoesNotContain("Exception", game.Run("Message OKButtonClicked", "wait 1"));
     }
 
     [Fact]

@@ -95,15 +95,13 @@ public class OnlineTests {
         string name = Unique("saver");
         game.Run(ok);
         game.Register(name, "secret1", name + "@example.org");
+        // No track downloaded: no game either.
+        Assert.Contains(Told("Aucune partie à sauvegarder en ligne."), game.Run(save, ok));
+        game.Run(ok);
         game.DownloadTrack("Bord du lac");
 
-        string ask = Asked("Voulez-vous sauvegarder en ligne la progression de votre parcours 'Bord du lac'?");
-        Assert.Contains(ask, game.Run(save));
-        Assert.Contains(Told("Aucune partie à sauvegarder en ligne."), game.Run(ok));
-
         Player.instance.setScore(12);
-        Player.instance.setTraceData(null);
-        Assert.Contains(ask, game.Run(ok, save));
+        Assert.Contains(Asked("Voulez-vous sauvegarder en ligne la progression de votre parcours 'Bord du lac'?"), game.Run(save));
         Assert.Contains(Told("Progression sauvegardée."), game.Run(ok));
     }
 
