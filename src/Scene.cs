@@ -93,15 +93,15 @@ public class Scene : MonoBehaviour {
         // init values
         skipDialog = false;
         currentlyDialog = false;
-        // The order of this array is the order changeSceneState walks through. "afterRetryFailure"
-        // is present only when the question allows a retry, and that is the only way a second
-        // attempt is offered.
+        // The order of this array is the order changeSceneState walks through. A question always
+        // has "afterRetryFailure", which a skip reaches; changeSceneState offers a second attempt
+        // there only when the question allows a retry.
         if (poiData.interactionData.questionData != null) {
             if (poiData.interactionData.questionData.canRetry) {
                 dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure", "afterRetryFailure"};
             }
             else {
-                dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure" };
+                dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure", "afterRetryFailure" };
             }
         }
         else {

@@ -188,6 +188,14 @@ public class SceneTests {
         Assert.Contains("eventText: Parcours terminé! Bravo!", after);
         Assert.DoesNotContain("questionText", after);
         Assert.Equal("i:-5", game.Saved("score"));
+
+        // A skip without retry plays the skip dialog, then ends the scene.
+        game = AtPoi(6);
+        Dialog(game);
+        game.Run("click Passer");
+        Assert.Contains("scoreText: -10", game.Run("Message OKButtonClicked"));
+        Assert.Contains("eventText: Parcours terminé! Bravo!", Dialog(game));
+        Assert.Equal("i:-10", game.Saved("score"));
     }
 
     [Fact]
