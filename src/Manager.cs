@@ -60,6 +60,7 @@ public class Manager : MonoBehaviour {
         trackData = new TrackData();
         scoreEventData = new ScoreEventData();
         scoreEventData.score = -1;
+        scoreEventReached = false;
         routeData = new RouteData();
         poiDataArray = new POIData[0];
         trackHashValidated = true;

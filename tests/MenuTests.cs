@@ -288,5 +288,8 @@ public class MenuTests {
             Player.instance.setScore(0);
             game.Run("MenuUI saveButtonClicked", "Message OKButtonClicked", "Message OKButtonClicked");
         }
+        // Another track starts without the event reached: Info shows the credits.
+        game.DownloadTrack("Bord du lac");
+        Assert.Contains("<b>CREDITS</b>", game.Run("MenuUI infoButtonClicked"));
     }
 }
