@@ -550,12 +550,11 @@ public class Map : MonoBehaviour {
 				if ( Mathf.Pow(Mathf.Abs(elipseCenter.x - (elipseCenter.x + x)) / elipseRadius, 2) +
 				     Mathf.Pow(Mathf.Abs(elipseCenter.y - (elipseCenter.y + y)) / (elipseRadius * mapRatio), 2) <= 1) {
 					// The index is row-major, with one byte per pixel taken from the width.
-					// Offsets that run past the left or right edge wrap into the next or previous
-					// row and are not dropped.
-					int pixelIndex = (int) (width * ((int) elipseCenter.y + y) + ((int) elipseCenter.x + x));
-					// Indices below 1 or past the buffer end are skipped, so stamps near the top
-					// or bottom rows are clipped rather than thrown.
-					if (pixelIndex < pixelBuffer.Length && pixelIndex > 0) {
+					int column = (int) elipseCenter.x + x;
+					int pixelIndex = (int) (width * ((int) elipseCenter.y + y) + column);
+					// Pixels past the left or right edge, or outside the buffer, are skipped, so
+					// stamps near an edge are clipped rather than wrapped or thrown.
+					if (column >= 0 && column < width && pixelIndex < pixelBuffer.Length && pixelIndex >= 0) {
 						int previousAlphaValue = pixelBuffer [pixelIndex];
 
 						float xRadius = Mathf.Pow (x / elipseRadius, 2);

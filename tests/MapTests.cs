@@ -80,12 +80,13 @@ public class MapTests {
         Assert.Contains("text MapUI/infoCanvas/infoScore: Score: 0", info);
         Assert.Contains("text MapUI/infoCanvas/infoNextPoi: Prochain poste:\nLa cathédrale", info);
         game.Run("MapUI backButtonClicked");
-        // About 5 px of the 256 px fog (not sampled), then 18 px north, then 18 px east.
-        game.Run("gps 46.2023 6.1421", "gps 46.2028 6.1421", "gps 46.2028 6.1428");
+        // About 5 px of the 256 px fog (not sampled), then 18 px north, then 18 px east, then the
+        // bottom left corner (its stamp is clipped there, not wrapped to the right edge).
+        game.Run("gps 46.2023 6.1421", "gps 46.2028 6.1421", "gps 46.2028 6.1428", "gps 46.2001 6.1401");
         Assert.Contains("scene: menu", game.Run("MapUI menuButtonClicked"));
 
         TraceData trace = Player.instance.getTraceData();
-        Assert.Equal(3, trace.size);
+        Assert.Equal(4, trace.size);
         int[,] fog = Fog(game);
         // Within the fog-clearing ellipse (30 px across, 30 * 78/112 px up) of a sampled point the fog
         // is lowered, everywhere else it is as fresh.
@@ -106,7 +107,7 @@ public class MapTests {
         Continue(game, "46.2028 6.1428");
         game.Run("MapUI menuButtonClicked");
         Assert.Equal(fog, Fog(game));
-        Assert.Equal("i:4", game.Saved("traceSize"));
+        Assert.Equal("i:5", game.Saved("traceSize"));
     }
 
     [Fact]
