@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -27,12 +28,12 @@ public class GPSMap : MonoBehaviour
 
         string[] contenu = content.Split('\n');
         
-        minLatitude = float.Parse(contenu[1]);
-        maxLatitude = float.Parse(contenu[3]);
-        minLongitude = float.Parse(contenu[5]);
-        maxLongitude = float.Parse(contenu[7]);
-        reductionFactor = float.Parse(contenu[9]);
-        meterPerPixelDisplay = float.Parse(contenu[11]);
+        minLatitude = float.Parse(contenu[1], CultureInfo.InvariantCulture);
+        maxLatitude = float.Parse(contenu[3], CultureInfo.InvariantCulture);
+        minLongitude = float.Parse(contenu[5], CultureInfo.InvariantCulture);
+        maxLongitude = float.Parse(contenu[7], CultureInfo.InvariantCulture);
+        reductionFactor = float.Parse(contenu[9], CultureInfo.InvariantCulture);
+        meterPerPixelDisplay = float.Parse(contenu[11], CultureInfo.InvariantCulture);
 
         transformImage = FileUtility.getTexture(Application.persistentDataPath + "/Track/Map/transformImage.png");
 

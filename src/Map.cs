@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -434,7 +435,7 @@ public class Map : MonoBehaviour {
 	public void routeToStartConfirmed(object sender, MessageHandlerArgs e) {
 		if (e.ok) {
 			string url = string.Empty;
-			url = "http://maps.google.co.in/maps?q=@" + Manager.instance.poiDataArray[0].gps.latitude + ","+Manager.instance.poiDataArray[0].gps.longitude;
+			url = "http://maps.google.co.in/maps?q=@" + Manager.instance.poiDataArray[0].gps.latitude.ToString(CultureInfo.InvariantCulture) + ","+Manager.instance.poiDataArray[0].gps.longitude.ToString(CultureInfo.InvariantCulture);
 			Application.OpenURL(url);
 		}
 	}

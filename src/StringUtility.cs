@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
+using System.Globalization;
 
 public static class StringUtility {
     /// <summary>
@@ -38,7 +39,7 @@ public static class StringUtility {
 		string result = string.Empty;
 		if (list.Count > 0) {
 			for (int i = 0; i < list.Count; i++) {
-				result += list [i] + ",";
+				result += list [i].ToString(CultureInfo.InvariantCulture) + ",";
 			}
 			result = result.Substring (0, result.Length - 1);
 		}
@@ -62,9 +63,7 @@ public static class StringUtility {
 			} else {
 				floatString = concatedString;
 			}
-			// float.Parse uses the current culture, so a decimal comma locale can misread the
-			// values written by concat.
-			result.Add(float.Parse(floatString));
+			result.Add(float.Parse(floatString, CultureInfo.InvariantCulture));
 		}
 		return result;
 	}

@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityPlayer;
+using Xunit.Sdk;
 
 /// <summary>
 /// One run of the game from its first scene, as stubs/start runs it, with its own data folder.
@@ -88,5 +91,22 @@ public class Game {
     /// </summary>
     public string DownloadTrack(string name) {
         return Run("MenuUI trackButtonClicked", "click " + name, "Message OKButtonClicked", "Message OKButtonClicked", "TrackUI menuButtonClicked");
+    }
+}
+
+/// <summary>
+/// Runs a test in the players' culture, French (decimal comma), and restores the culture after it.
+/// </summary>
+public class FrenchAttribute : BeforeAfterTestAttribute {
+
+    private CultureInfo culture;
+
+    public override void Before(MethodInfo test) {
+        culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+    }
+
+    public override void After(MethodInfo test) {
+        CultureInfo.CurrentCulture = culture;
     }
 }

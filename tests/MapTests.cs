@@ -132,11 +132,12 @@ public class MapTests {
         Assert.Equal("i:1", game.Saved("poiCurrent"));
     }
 
-    [Fact]
+    [Fact, French]
     public void OutsideTheAreaTheFirstPointsCoordinatesAndMapsGuidanceAreOffered() {
         Game game = OnMap(1, outside, out string shown);
 
-        Assert.Contains("text MapUI/eventCanvas/eventText: Rendez-vous à ces coordonnées GPS pour commencer l'aventure:\n\nlatitude: 46.2020\nlongitude: 6.1420", shown);
+        // The screen shows the French decimal comma; the track file and the URL keep their dots.
+        Assert.Contains("text MapUI/eventCanvas/eventText: Rendez-vous à ces coordonnées GPS pour commencer l'aventure:\n\nlatitude: 46,2020\nlongitude: 6,1420", shown);
         Assert.Contains("message: Pour commencer le jeu vous devez vous trouvez dans une zone géographique déterminée. Voulez-vous être guidé jusqu'au point de départ du parcours? [OK/Annuler]", shown);
         Assert.Contains("log: OpenURL http://maps.google.co.in/maps?q=@46.202,6.142", game.Run("Message OKButtonClicked"));
         // Blocked: coming inside later does not start the walk.

@@ -241,7 +241,7 @@ public class OnlineTests {
         Assert.Equal("s:2", game.Saved("trackID"));
     }
 
-    [Fact]
+    [Fact, French]
     public void OnlineProgressionIsCheckedConfirmedAndRestored() {
         Game game = new Game();
         string name = Unique("resume"), email = name + "@example.org";
