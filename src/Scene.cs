@@ -508,14 +508,14 @@ public class Scene : MonoBehaviour {
             greenVideoPlane.transform.localScale = new Vector3(scaleAmount, 1f, scaleAmount);
 
             // update rotation
-            interactionData.arVideoCameraData.horizontalDegree += 180;
+            int horizontalDegree = interactionData.arVideoCameraData.horizontalDegree + 180;
 
             // display it
             greenVideoPlane.GetComponent<MeshRenderer>().enabled = true;
 
             // rotate it
             greenVideoPlane.transform.RotateAround(Camera.main.transform.position, Vector3.left, interactionData.arVideoCameraData.verticalDegree);
-            greenVideoPlane.transform.RotateAround(Camera.main.transform.position, Vector3.up, interactionData.arVideoCameraData.horizontalDegree);
+            greenVideoPlane.transform.RotateAround(Camera.main.transform.position, Vector3.up, horizontalDegree);
         
             // update color
             Color colorToSee;

@@ -225,6 +225,12 @@ public class SceneTests {
         Assert.Equal(Mathf.Sqrt(2.5f * 2.5f + 100), Vector3.Distance(plane.position, Camera.main.transform.position), 3);
         Assert.NotEqual(0f, plane.position.x, 3);
         Assert.False(Part<SpriteRenderer>("Background").enabled);
+        // Left and visited again: the plane is placed as on the first visit.
+        Vector3 placed = plane.position;
+        Assert.Contains("POI=105", game.Run("SceneUI menuButtonClicked", "MenuUI continueButtonClicked", "Message OKButtonClicked"));
+        Dialog(game);
+        plane = GameObject.Find("GreenVideoPlane").transform;
+        Assert.Equal(placed, plane.position);
 
         Assert.Contains("Tu as vu le fan", game.Run("click OK"));
         Assert.False(plane.GetComponent<MeshRenderer>().enabled);
