@@ -94,6 +94,8 @@ public class Profile : MonoBehaviour {
         else
         {
             this.hideProfileValidated();
+            UIUtility.showButton(profileUI.validatebutton, Color.white);
+            UIUtility.showImage(profileUI.validatebuttonImage);
         }
         this.profileUI.formCanvas.enabled = true;
     }
@@ -387,6 +389,7 @@ public class Profile : MonoBehaviour {
             {
                 if (responseData.status == "OK")
                 {
+                    Player.instance.setPasswordReady(0);
                     UIUtility.showButton(profileUI.validatebutton, Color.white);
                     UIUtility.showImage(profileUI.validatebuttonImage);
 

@@ -154,6 +154,12 @@ public class OnlineTests {
         Assert.Contains("scene: menu", game.Run(ok));
         // Changing profile dropped the local progress.
         Assert.Equal("i:0", game.Saved("score"));
+
+        // Mon profil hides OK for a ready password; login and register show it again.
+        game.Run(toProfile, "click Mon profil", "click Utiliser un existant");
+        Assert.Contains(Told("Remplissez tous les champs, svp."), game.Run("click OK"));
+        game.Run(ok, "click Mon profil", "click Creer un nouveau");
+        Assert.Contains(Told("Votre password doit faire au minimum 4 caractères."), game.Run("click OK"));
     }
 
     [Fact]
@@ -178,6 +184,15 @@ public class OnlineTests {
         Assert.Equal("Profil validé", Shown(saved, validatedText));
         Assert.Equal("s:" + StringUtility.encode("newpass1"), game.Saved("password"));
         Assert.Contains("scene: menu", game.Run(ok));
+
+        // Reset from Mon profil and the new password entered on the same screen: the progress stays.
+        Player.instance.setScore(30);
+        Player.instance.setPoiCurrent(2);
+        game.Run(toProfile, "click Mon profil", "click Mot-de-passe perdu?", ok, ok);
+        Game.Open(Game.MailLink(email));
+        Assert.Contains(Told("Nouveau mot-de-passe enregistré. Merci."), game.Run("type passwordInputField newpass2", "click OK"));
+        Assert.Equal("i:30", game.Saved("score"));
+        Assert.Equal("i:2", game.Saved("poiCurrent"));
     }
 
     [Fact]
