@@ -97,12 +97,7 @@ public class Scene : MonoBehaviour {
         // has "afterRetryFailure", which a skip reaches; changeSceneState offers a second attempt
         // there only when the question allows a retry.
         if (poiData.interactionData.questionData != null) {
-            if (poiData.interactionData.questionData.canRetry) {
-                dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure", "afterRetryFailure"};
-            }
-            else {
-                dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure", "afterRetryFailure" };
-            }
+            dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure", "afterRetryFailure"};
         }
         else {
             dialogTypeArray = new string[] { "before", "afterSuccess", "afterFailure" };
