@@ -25,7 +25,7 @@ public class InfoUI : MonoBehaviour {
         menuButton.GetComponentInChildren<Text>().text = "Menu";
     }
 
-    void FixedUpdate () {
+    void Update () {
         // For standalone build ESCAPE is like BACK
         if(Input.GetKeyDown(KeyCode.Escape)){
             StartCoroutine(waitAndStart("openMenu"));

@@ -24,7 +24,7 @@ public class IntroUI : MonoBehaviour {
         UIUtility.hideButton(videoCameraSkipButton);
     }
 
-    void FixedUpdate () {
+    void Update () {
         // For standalone build ESCAPE is like BACK
         if(Input.GetKeyDown(KeyCode.Escape)){
             // Escape gives no button, so only the sound plays before the skip, with no pulse.

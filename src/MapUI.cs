@@ -64,7 +64,7 @@ public class MapUI : MonoBehaviour {
         }
     }
 
-    void FixedUpdate () {
+    void Update () {
         // For standalone build ESCAPE is like BACK
         if(Input.GetKeyDown(KeyCode.Escape) && infoCanvas.enabled){
             infoCanvas.enabled = false;

@@ -120,10 +120,10 @@ public class Menu : MonoBehaviour
 
     }
 
-    void FixedUpdate()
+    void LateUpdate()
     {
-        // Polled in FixedUpdate, so a key press can be seen on zero or several physics steps. The
-        // tag check stops a second quit dialog from stacking on one already open.
+        // Polled once per frame, as the key-down flag is. The tag check stops a second quit dialog
+        // from stacking on one already open.
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             GameObject[] messages = GameObject.FindGameObjectsWithTag("Message");

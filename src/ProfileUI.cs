@@ -47,7 +47,7 @@ public class ProfileUI : MonoBehaviour {
         validatedText.GetComponentInChildren<Text>().text = "Profil non-validé";
     }
 
-    void FixedUpdate () {
+    void Update () {
         // For standalone build ESCAPE is like BACK
         if(Input.GetKeyDown(KeyCode.Escape)){
             // Escape returns to the menu with only the sound and no pulse, since no button is

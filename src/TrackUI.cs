@@ -30,7 +30,7 @@ public class TrackUI : MonoBehaviour {
         downloadTrackCanvas.GetComponentInChildren<Text>().text = "Parcours en cours de téléchargement...\nMerci pour votre patience.";
     }
 
-    void FixedUpdate () {
+    void Update () {
         // For standalone build ESCAPE is like BACK
         if(Input.GetKeyDown(KeyCode.Escape)){
             // Escape goes to the menu with the sound but no pulse.

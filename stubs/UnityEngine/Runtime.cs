@@ -84,6 +84,7 @@ namespace UnityEngine
                 if (a.isActiveAndEnabled) Guard(() => a.Tick(frameTime));
             foreach (VideoPlayer v in videos.ToArray()) Guard(v.Tick);
             RunCoroutines(false);
+            foreach (MonoBehaviour mb in Behaviours()) if (mb.started && Live(mb)) Send(mb, "LateUpdate");
             // End of frame: screenshots, WaitForEndOfFrame, destroys, pending scene load.
             inEndOfFrame = true;
             foreach (string file in screenshots) Guard(() => ScreenCapture.Write(file));
