@@ -495,13 +495,14 @@ public class Map : MonoBehaviour {
 			Texture2D resourceAlphaMap = (Texture2D) Resources.Load<Texture>("Map/alphaMap");
 			Texture2D executionAlphaMap = FileUtility.getTexture (Application.persistentDataPath + "/alphaMap");
 
-			// Every pixel is copied from the saved PNG into the resource texture. Nothing here
-			// calls Apply, and the later Apply in Start is made on a different texture object.
+			// Every pixel is copied from the saved PNG into the resource texture, then applied so
+			// the screen shows the saved fog at once.
 			for (int x = 0; x <= resourceAlphaMap.width; x++) {
 				for (int y = 0; y <= resourceAlphaMap.height; y++) {
 					resourceAlphaMap.SetPixel (x, y, executionAlphaMap.GetPixel (x, y));
 				}
 			}
+			resourceAlphaMap.Apply(false);
 
 			return resourceAlphaMap;
 		} else {
@@ -639,7 +640,10 @@ public class Map : MonoBehaviour {
 	}
 
 	public void openInfo(){
-		saveAlphaTexture (true);
+		// As in openMenu, debug mode 2's fully revealed texture is not saved over the real fog file.
+		if (Manager.instance.debugMode != 2) {
+			saveAlphaTexture (true);
+		}
 		mapUI.infoCanvas.enabled = true;
 	}
 

@@ -686,7 +686,7 @@ public class Scene : MonoBehaviour {
         if (sceneUI.puzzleCanvas.enabled) {
             if (sceneUIAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash.Equals(Animator.StringToHash("ScenePuzzle"))) {
                 // puzzleFinished stops a completed puzzle from being scored again on later steps.
-                if (puzzleClone.GetComponent<ST_PuzzleDisplay>().Complete && !puzzleFinished) {
+                if (!puzzleFinished && puzzleClone.GetComponent<ST_PuzzleDisplay>().Complete) {
                     checkPuzzle(true);
                 }
             }

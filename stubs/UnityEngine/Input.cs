@@ -31,7 +31,7 @@ namespace UnityEngine
         public float longitude { get; internal set; }
     }
 
-    // GPS: Stopped until Start(), Initializing for one simulated second, then Running (Failed if disabled by the user).
+    // GPS: Stopped until Start() and after Stop(), Initializing for one simulated second, then Running (Failed if disabled by the user).
     public class LocationService
     {
         bool started;
@@ -55,6 +55,7 @@ namespace UnityEngine
             started = true;
             startTime = Engine.now;
         }
+        public void Stop() { started = false; }
         // Host: the device's position.
         public void SetPosition(float latitude, float longitude)
         {

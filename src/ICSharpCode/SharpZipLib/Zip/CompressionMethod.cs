@@ -23,7 +23,7 @@ namespace ICSharpCode.SharpZipLib.Zip
         /// <summary>
         /// The file is BZip2 compressed
         /// </summary>
-        BZip2 = 11,
+        BZip2 = 12,
 
         /// <summary>
         /// An extended method using multiple compression methods
