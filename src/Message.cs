@@ -32,39 +32,7 @@ public class Message : MonoBehaviour {
         
     private float messageScale;
     private float messageScaleSpeed = 0.2f;
-    private OnMessageHandler cb;
-
-    /// <summary>
-    /// Adding and removing handlers is lock-free: the combined delegate is rebuilt and swapped in
-    /// with CompareExchange, and this repeats until no other writer has changed cb in the meantime.
-    /// </summary>
-    public event OnMessageHandler messageEvent
-    {
-        add
-        {
-            OnMessageHandler handler = this.cb;
-            OnMessageHandler handler2;
-            do
-            {
-                handler2 = handler;
-                OnMessageHandler handler3 = (OnMessageHandler)System.Delegate.Combine(handler2, value);
-                handler = System.Threading.Interlocked.CompareExchange(ref this.cb, handler3, handler2);
-            }
-            while (handler != handler2);
-        }
-        remove
-        {
-            OnMessageHandler handler = this.cb;
-            OnMessageHandler handler2;
-            do
-            {
-                handler2 = handler;
-                OnMessageHandler handler3 = (OnMessageHandler)System.Delegate.Remove(handler2, value);
-                handler = System.Threading.Interlocked.CompareExchange(ref this.cb, handler3, handler2);
-            }
-            while (handler != handler2);
-        }
-    }
+    public event OnMessageHandler messageEvent;
 
     private void Awake(){
 
@@ -170,17 +138,17 @@ public class Message : MonoBehaviour {
         switch (action)
         {
             case "ok":
-                if (cb != null)
+                if (messageEvent != null)
                 {
-                    cb(this, new MessageHandlerArgs(true));
+                    messageEvent(this, new MessageHandlerArgs(true));
                 }
 
                 Destroy(this.gameObject);
                 break;
             case "cancel":
-                if (cb != null)
+                if (messageEvent != null)
                 {
-                    cb(this, new MessageHandlerArgs(false));
+                    messageEvent(this, new MessageHandlerArgs(false));
                 }
                 
                 Destroy(this.gameObject);
