@@ -45,8 +45,7 @@ public static class FileUtility
             audioSource.clip = sound;
             return;
         }
-        AudioClip sound2 = WavUtility.ToAudioClip(filePath);
-        audioSource.clip = sound2;
+        audioSource.clip = WavUtility.ToAudioClip(filePath);
     }
 
     public static Texture2D getTexture(string filePath)

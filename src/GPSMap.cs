@@ -48,8 +48,8 @@ public class GPSMap : MonoBehaviour
 
         map.transform.localScale = new Vector3(mapSize.x, 1, mapSize.y);
 
-        meterPerPixel.x = (float)(map.transform.localScale.x / computeDistance(minLatitude, minLongitude, minLatitude, maxLongitude));
-        meterPerPixel.y = (float)(map.transform.localScale.z / computeDistance(minLatitude, minLongitude, maxLatitude, minLongitude));
+        meterPerPixel.x = map.transform.localScale.x / computeDistance(minLatitude, minLongitude, minLatitude, maxLongitude);
+        meterPerPixel.y = map.transform.localScale.z / computeDistance(minLatitude, minLongitude, maxLatitude, minLongitude);
     }
 
     public Vector2 latLonToNormPixel(float latitude, float longitude)
@@ -57,11 +57,11 @@ public class GPSMap : MonoBehaviour
         int pixelPositionX = (int)(computeDistance(minLatitude, minLongitude, minLatitude, longitude) / reductionFactor);
         int pixelPositionY = (int)(transformImage.height - (transformImage.height - computeDistance(minLatitude, minLongitude, latitude, minLongitude) / reductionFactor));
 
-        float svg = transformImage.GetPixel(pixelPositionX, pixelPositionY).g;
+        float normPixelX = transformImage.GetPixel(pixelPositionX, pixelPositionY).g;
 
-        float spr = transformImage.GetPixel(pixelPositionX, pixelPositionY).r;
+        float normPixelY = transformImage.GetPixel(pixelPositionX, pixelPositionY).r;
         
-        return new Vector2(svg, spr);
+        return new Vector2(normPixelX, normPixelY);
     }
 
     //? SHIFT => 0: Vector at middle of screen (default). 1: Middle of X-Axis. 2: Bottom left corner

@@ -66,8 +66,8 @@ public class Map : MonoBehaviour {
 		// 20..30. New trace points are sampled only after a move of half that radius, which is
 		// 10..15.
 		traceAreaRadiusPixel = 30.0f * gpsMap.getMeterPerPixelDisplay();
-		traceAreaRadiusPixel = Mathf.Min(30.0f, traceAreaRadiusPixel);
-		traceAreaRadiusPixel = Mathf.Max(20.0f, traceAreaRadiusPixel);
+		traceAreaRadiusPixel = Mathf.Min(Constants.maxTraceAreaRadiusPixel, traceAreaRadiusPixel);
+		traceAreaRadiusPixel = Mathf.Max(Constants.minTraceAreaRadiusPixel, traceAreaRadiusPixel);
 		traceDistancePixelSave = traceAreaRadiusPixel / 2.0f;
 
 		transform = gameObject.GetComponent <Transform> ();
@@ -76,7 +76,7 @@ public class Map : MonoBehaviour {
 		positionDotScale = positionDotMaxScale;
 		positionDotRenderer = GameObject.Find ("positionDotSprite").GetComponent<SpriteRenderer> ();
 		centerPositionDotRenderer = GameObject.Find ("centerPositionDotSprite").GetComponent<SpriteRenderer> ();
-		if (Manager.instance.debugMode != 2) {
+		if (Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 			centerPositionDotRenderer.enabled = false;
 		}
 
@@ -111,14 +111,14 @@ public class Map : MonoBehaviour {
 			poiGameObject.GetComponent<POI>().poiData = Manager.instance.poiDataArray[i];
 			poiArray [i] = poiGameObject;
 
-			if(Manager.instance.debugMode != 2) {
+			if(Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 				poiArray [i].GetComponent<POI> ().GetComponentInChildren<Image> ().enabled = false;
 			}
 		}
 
 		Manager.instance.stopMusic ();
 
-		if (Manager.instance.debugMode != 0) {
+		if (Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.NOT_IN_DEBUG) {
 			useGps = false;
 		}
 
@@ -141,7 +141,7 @@ public class Map : MonoBehaviour {
 		    longitude < gpsMap.getMinLongitude () || longitude > gpsMap.getMaxLongitude ()) {
 			// Only real GPS play (debug mode 0) can block the start. Debug modes start at the map
 			// centre instead, as set by resetPosition.
-			if (Manager.instance.debugMode == 0) {
+			if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.NOT_IN_DEBUG) {
 				startOutsideArea = true;
 			}
 		}
@@ -178,7 +178,7 @@ public class Map : MonoBehaviour {
 			for(int i=0; i<fillColor.Length; i++){
 				// 235 is the fog level given to every byte. Later ellipse stamps only lower the
 				// values, so cleared areas go toward 0.
-				fillColor[i] = 235;
+				fillColor[i] = (byte)Constants.hiddenColor;
 			}
 			alphaMap.LoadRawTextureData (fillColor);
 
@@ -224,7 +224,7 @@ public class Map : MonoBehaviour {
 
 		var fillColor = alphaMap.GetRawTextureData();
 		for(int i=0; i<fillColor.Length; i++){
-			fillColor[i] = 235;
+			fillColor[i] = (byte)Constants.hiddenColor;
 		}
 		alphaMap.LoadRawTextureData (fillColor);
 		alphaMap.Apply(false);
@@ -254,7 +254,7 @@ public class Map : MonoBehaviour {
 
 		// In debug mode 2 the resource texture is cleared to 0, fully revealed. Because the
 		// materials above already hold that resource object, this takes effect on screen.
-		if (Manager.instance.debugMode == 2) {
+		if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 			alphaMap = (Texture2D) Resources.Load<Texture>("Map/alphaMap");
 			alphaMapSize = new Vector2(alphaMap.width, alphaMap.height);
 
@@ -285,7 +285,7 @@ public class Map : MonoBehaviour {
 
 			// Pinch zoom is kept strictly between 100 and 1000. Any step that would leave that
 			// range is dropped whole, not clamped.
-			if(cameraZoom + zoomValue > 100 && cameraZoom + zoomValue < 1000) {
+			if(cameraZoom + zoomValue > Constants.maxCameraZoom && cameraZoom + zoomValue < Constants.minCameraZoom) {
 				cameraZoom +=  zoomValue;
 				Camera.main.orthographicSize = cameraZoom;
 				Player.instance.setZoom (cameraZoom);
@@ -362,7 +362,7 @@ public class Map : MonoBehaviour {
 				distance = distance / 10.0f;		// 1 pixel = 10m
 				if (distance < Manager.instance.poiDataArray [i].gps.sensibilityProximity) {
 					// Debug mode 2 shows every POI and never starts a POI scene on arrival.
-					if(Manager.instance.debugMode != 2) {
+					if(Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 						startPoiScene (i);
 					}
 				}
@@ -388,15 +388,11 @@ public class Map : MonoBehaviour {
 					// return bearing from player to destination
 					float destinationLatitude = Manager.instance.poiDataArray[i].gps.latitude;
 					float destinationLongitude = Manager.instance.poiDataArray[i].gps.longitude;
-					float latitudeInRad = latitude;
-					float longitudeInRad = longitude;
-					float destLatitudeInRad = destinationLatitude;
-					float destLongitudeInRad = destinationLongitude;
-					float y = destLatitudeInRad - latitudeInRad;
+					float y = destinationLatitude - latitude;
 					// The longitude difference is scaled by the cosine of the latitude, so that
 					// east-west degrees are comparable to north-south ones. The result is a
 					// flat-earth bearing, which holds only over short distances.
-					float x = Mathf.Cos(Mathf.Deg2Rad * latitudeInRad) * (destLongitudeInRad - longitudeInRad);
+					float x = Mathf.Cos(Mathf.Deg2Rad * latitude) * (destinationLongitude - longitude);
 					float angleTo = Mathf.Atan2(y, x) * Mathf.Rad2Deg;
 
 					// adjust the final bearing by taking into account where the player is standing
@@ -434,8 +430,7 @@ public class Map : MonoBehaviour {
 
 	public void routeToStartConfirmed(object sender, MessageHandlerArgs e) {
 		if (e.ok) {
-			string url = string.Empty;
-			url = "http://maps.google.co.in/maps?q=@" + Manager.instance.poiDataArray[0].gps.latitude.ToString(CultureInfo.InvariantCulture) + ","+Manager.instance.poiDataArray[0].gps.longitude.ToString(CultureInfo.InvariantCulture);
+			string url = "http://maps.google.co.in/maps?q=@" + Manager.instance.poiDataArray[0].gps.latitude.ToString(CultureInfo.InvariantCulture) + ","+Manager.instance.poiDataArray[0].gps.longitude.ToString(CultureInfo.InvariantCulture);
 			Application.OpenURL(url);
 		}
 	}
@@ -460,7 +455,7 @@ public class Map : MonoBehaviour {
 		Texture2D alphaMap = (Texture2D) meshRenderer.materials [1].mainTexture;
 		// The revealed route is stamped at twice the trace radius, so it stands out wider than the
 		// walked path.
-		float elipseRadius = traceAreaRadiusPixel * 2;
+		float elipseRadius = traceAreaRadiusPixel * Constants.routeRadiusFactorCompareToTrace;
 
 		bool start = false;
 		foreach(GPSPoint p in routeData.gpsPointList){
@@ -601,7 +596,7 @@ public class Map : MonoBehaviour {
 	}
 
 	private void resetPosition(){
-		if (Manager.instance.debugMode != 0) {
+		if (Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.NOT_IN_DEBUG) {
 			// Debug modes place the player at the centre of the GPS bounds. With real GPS the last
 			// read coordinates are kept.
 			latitude = gpsMap.getMinLatitude () + ((gpsMap.getMaxLatitude () - gpsMap.getMinLatitude ()) / 2);
@@ -614,7 +609,7 @@ public class Map : MonoBehaviour {
 	public void zoomIn(){
 		// The button zoom moves in steps of 200 and keeps the same open bounds as pinch zoom. A
 		// step is skipped if it would cross either bound.
-		if (cameraZoom - 200 > 100) {
+		if (cameraZoom - 200 > Constants.maxCameraZoom) {
 			cameraZoom -= 200;
 			Camera.main.orthographicSize = cameraZoom;
 			Player.instance.setZoom (cameraZoom);
@@ -622,7 +617,7 @@ public class Map : MonoBehaviour {
 	}
 
 	public void zoomOut(){
-		if (cameraZoom + 200 < 1000) {
+		if (cameraZoom + 200 < Constants.minCameraZoom) {
 			cameraZoom += 200;
 			Camera.main.orthographicSize = cameraZoom;
 			Player.instance.setZoom (cameraZoom);
@@ -632,7 +627,7 @@ public class Map : MonoBehaviour {
 	public void openMenu(){
 		// Debug mode 2 leaves the map without saving, so its fully revealed texture does not
 		// overwrite the real fog file.
-		if (Manager.instance.debugMode != 2) {
+		if (Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 			saveAlphaTexture (true);
 		}
 		SceneManager.LoadScene ("menu");
@@ -641,7 +636,7 @@ public class Map : MonoBehaviour {
 
 	public void openInfo(){
 		// As in openMenu, debug mode 2's fully revealed texture is not saved over the real fog file.
-		if (Manager.instance.debugMode != 2) {
+		if (Manager.instance.debugMode != Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
 			saveAlphaTexture (true);
 		}
 		mapUI.infoCanvas.enabled = true;

@@ -129,7 +129,7 @@ public class Menu : MonoBehaviour
             GameObject[] messages = GameObject.FindGameObjectsWithTag("Message");
             if(messages.Length == 0)
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("Voulez-vous fermer l'application?", "OK", "Annuler", this.quitApplicationConfirmed);
             }
         }
@@ -276,7 +276,7 @@ public class Menu : MonoBehaviour
                 else if (responseData.status == "NOK")
                 {
                     string messageText = string.Format("Erreur\n{0}", responseData.error);
-                    GameObject newMessage = Instantiate(message) as GameObject;
+                    GameObject newMessage = Instantiate(message);
                     newMessage.GetComponent<Message>().setMessage(messageText, "OK");
                 }
             }));
@@ -347,7 +347,7 @@ public class Menu : MonoBehaviour
                     // because the strings are only checked for equality.
                     if(trackVersion != Player.instance.getTrackVersion())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Une mise-à-jour de votre parcours est disponible. Voulez-vous la télécharger?", "OK", "Annuler", this.updateTrackConfirmed);
                     }
 
@@ -359,7 +359,7 @@ public class Menu : MonoBehaviour
             else if (responseData.status == "NOK")
             {
                 string messageText = string.Format("Erreur\n{0}", responseData.error);
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage(messageText, "OK");
             }
         }));
@@ -386,19 +386,19 @@ public class Menu : MonoBehaviour
         // then is the player warned about saving.
         if (!Manager.instance.trackHashValidated)
         {
-            GameObject newMessage = Instantiate(message) as GameObject;
+            GameObject newMessage = Instantiate(message);
             newMessage.GetComponent<Message>().setMessage("Désolé, le parcours a été édité sans autorisation. La clé ne correspond pas.", "OK");
         }
         else
         {
             if (!Manager.instance.locationServiceReady)
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("La localisation GPS n'est pas active. Veillez l'activer afin d'utiliser cette application.", "OK");
             }
             else if (!Player.instance.isTrackReady())
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("Vous devez choisir un parcours avant de commencer l'aventure.", "OK");
             }
             else
@@ -409,22 +409,22 @@ public class Menu : MonoBehaviour
                 {
                     if(!Player.instance.isFilled())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Sans profil, il n'est pas possible de sauvegarder la partie en ligne.\nAttention, cela va écraser vos données locales.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else if (!Player.instance.isValidated())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Sans profil validé, il n'est pas possible de sauvegarder la partie en ligne.\nAttention, cela va écraser vos données locales.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else if (!Player.instance.isPasswordReady())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Mot-de-passe non-validé\nAttention, cela va écraser vos données locales.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Attention, cela va écraser vos données locales.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                 }
@@ -432,17 +432,17 @@ public class Menu : MonoBehaviour
                 {
                     if (!Player.instance.isFilled())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Sans profil, il n'est pas possible de sauvegarder la partie en ligne.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else if (!Player.instance.isValidated())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Sans profil validé, il n'est pas possible de sauvegarder la partie en ligne.\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else if(!Player.instance.isPasswordReady())
                     {
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage("Mot-de-passe non-validé\nCommencez une nouvelle partie?", "OK", "Annuler", this.newGameConfirmed);
                     }
                     else
@@ -474,7 +474,7 @@ public class Menu : MonoBehaviour
         // In debug mode 2, the point field overrides the saved progress. For example, with 12
         // points an input of 50 becomes 12 and -3 becomes 0. The upper bound is Length, not Length
         // - 1.
-        if(Manager.instance.debugMode == 2)
+        if(Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN)
         {
             int poi = 0;
             if (int.TryParse(menuUI.poiInputField.text, out poi))
@@ -486,41 +486,41 @@ public class Menu : MonoBehaviour
         
         if (!Manager.instance.trackHashValidated)
         {
-            GameObject newMessage = Instantiate(message) as GameObject;
+            GameObject newMessage = Instantiate(message);
             newMessage.GetComponent<Message>().setMessage("Désolé, le parcours a été édité sans autorisation. La clé ne correspond pas.", "OK");
         }
         else
         {
             if (!Manager.instance.locationServiceReady)
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("La localisation GPS n'est pas active. Veillez l'activer afin d'utiliser cette application.", "OK");
             }
             else if (Player.instance.getPoiCurrent() == 0)
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("Pas de partie enregistrée en local. Si vous avez déjà réalisé une progression sur un parcours avec un profil, vous pouvez télécharger cet avancement dans le menu 'parcours'.", "OK");
             }
             else if (!Player.instance.isTrackReady())
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("Vous devez choisir un parcours avant de commencer l'aventure.", "OK");
             }
             else
             {
                 if (!Player.instance.isFilled())
                 {
-                    GameObject newMessage = Instantiate(message) as GameObject;
+                    GameObject newMessage = Instantiate(message);
                     newMessage.GetComponent<Message>().setMessage("Sans profil, il n'est pas possible de sauvegarder la partie en ligne.\nContinuer la partie?", "OK", "Annuler", this.continueGameConfirmed);
                 }
                 else if (!Player.instance.isValidated())
                 {
-                    GameObject newMessage = Instantiate(message) as GameObject;
+                    GameObject newMessage = Instantiate(message);
                     newMessage.GetComponent<Message>().setMessage("Sans profil validé, il n'est pas possible de sauvegarder la partie en ligne.\nContinuer la partie?", "OK", "Annuler", this.continueGameConfirmed);
                 }
                 else if (!Player.instance.isPasswordReady())
                 {
-                    GameObject newMessage = Instantiate(message) as GameObject;
+                    GameObject newMessage = Instantiate(message);
                     newMessage.GetComponent<Message>().setMessage("Mot-de-passe non-validé\nContinuer la partie?", "OK", "Annuler", this.continueGameConfirmed);
                 }
                 else
@@ -551,7 +551,7 @@ public class Menu : MonoBehaviour
 
             String messageString = string.Format("Requiert une connexion internet.\n\nSi le score de tous les joueurs qui ont sauvegardé leur progression en ligne dépasse {0}, quelque chose pourrait bien se passer...", Manager.instance.scoreEventData.score);
 
-            GameObject newMessage = Instantiate(message) as GameObject;
+            GameObject newMessage = Instantiate(message);
             newMessage.GetComponent<Message>().setMessage(messageString, "OK");
         }
     }
@@ -587,19 +587,19 @@ public class Menu : MonoBehaviour
         {
             if (!Player.instance.isPasswordReady())
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage("Le mot-de-passe de votre profil n'a pas été validé. Veuillez en entrer un nouveau.", "OK");
             }
             else
             {
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage(string.Format("Voulez-vous sauvegarder en ligne la progression de votre parcours '{0}'?", Manager.instance.trackData.name), "OK", "Annuler", this.saveConfirmed);
             }
         }
         else
         {
             string messageText = "Aucun profil détecté. Pour sauvegarder votre progression en ligne, veuillez d'abord vous connecter avec un profil.";
-            GameObject newMessage = Instantiate(message) as GameObject;
+            GameObject newMessage = Instantiate(message);
             newMessage.GetComponent<Message>().setMessage(messageText, "OK");
         }
     }
@@ -640,13 +640,13 @@ public class Menu : MonoBehaviour
                         }
 
                         string messageText = string.Format("Progression sauvegardée.");
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage(messageText, "OK");
                     }
                     else if (responseData.status == "NOK")
                     {
                         string messageText = string.Format("Erreur\n{0}", responseData.error);
-                        GameObject newMessage = Instantiate(message) as GameObject;
+                        GameObject newMessage = Instantiate(message);
                         newMessage.GetComponent<Message>().setMessage(messageText, "OK");
                     }
                 }));
@@ -654,7 +654,7 @@ public class Menu : MonoBehaviour
             else
             {
                 string messageText = "Aucune partie à sauvegarder en ligne.";
-                GameObject newMessage = Instantiate(message) as GameObject;
+                GameObject newMessage = Instantiate(message);
                 newMessage.GetComponent<Message>().setMessage(messageText, "OK");
             }
         }
@@ -678,11 +678,11 @@ public class Menu : MonoBehaviour
     {
         if (switchMode)
         {
-            if (Manager.instance.debugMode == 0)
+            if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.NOT_IN_DEBUG)
             {
                 Manager.instance.setManualNavigationDebugMode();
             }
-            else if (Manager.instance.debugMode == 1)
+            else if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.MANUAL_NAVIGATION)
             {
                 Manager.instance.setFullDebugMode();
             }
@@ -694,7 +694,7 @@ public class Menu : MonoBehaviour
 
         // Mode 2 shows the point field filled with the current point. Mode 1 hides it but keeps
         // the FPS counter and point controls visible.
-        if (Manager.instance.debugMode == 2) {
+        if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN) {
             UIUtility.showInputField(menuUI.poiInputField, new Color(0f, 0f, 0f, 0.5f), Color.black);
             menuUI.poiInputField.text = Player.instance.getPoiCurrent().ToString();
             menuUI.fpsText.enabled = true;
@@ -702,7 +702,7 @@ public class Menu : MonoBehaviour
             // The button shows the mode the player is in, not the mode the next press leads to.
             menuUI.switchDebugModeButton.GetComponentInChildren<Text>().text = "full";
         }
-        else if(Manager.instance.debugMode == 1)
+        else if(Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.MANUAL_NAVIGATION)
         {
             UIUtility.hideInputField(menuUI.poiInputField);
             menuUI.fpsText.enabled = true;

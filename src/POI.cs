@@ -35,7 +35,7 @@ public class POI : MonoBehaviour {
             FileUtility.setPictureFromFile<Image>(poiImage, Application.persistentDataPath + "/Track/POI/icon/" + poiData.scene.icon + ".png");
         }
             
-        if (Manager.instance.debugMode == 2)
+        if (Manager.instance.debugMode == Manager.DEBUG_MODE_TYPE.DEBUG_ADMIN)
         {
             poiText.text = poiData.general.name;
             if (poiData.general.hidden)

@@ -184,16 +184,16 @@ public class Profile : MonoBehaviour {
         }
         else if (this.state == State.Register)
         {
-            if (this.profileUI.nickNameInputField.text.Length < 3)
+            if (this.profileUI.nickNameInputField.text.Length < Constants.minSizeNickName)
             {
-                string warning = string.Format("Votre {0} doit faire au minimum {1} caractères.", "nickName", 3);
+                string warning = string.Format("Votre {0} doit faire au minimum {1} caractères.", "nickName", Constants.minSizeNickName);
                 GameObject messageObject = Instantiate(this.message);
                 Message messageScript = messageObject.GetComponent<Message>();
                 messageScript.setMessage(warning, "OK");
             }
-            else if (this.profileUI.passwordInputField.text.Length < 4)
+            else if (this.profileUI.passwordInputField.text.Length < Constants.minSizePassword)
             {
-                string warning = string.Format("Votre {0} doit faire au minimum {1} caractères.", "password", 4);
+                string warning = string.Format("Votre {0} doit faire au minimum {1} caractères.", "password", Constants.minSizePassword);
                 GameObject messageObject = Instantiate(this.message);
                 Message messageScript = messageObject.GetComponent<Message>();
                 messageScript.setMessage(warning, "OK");

@@ -780,7 +780,7 @@ public class Scene : MonoBehaviour {
             // neither clip exists, the length stays 0.
             for (int i = 0; i < runtimeAnimatorController.animationClips.Length; i++) {
                 if (runtimeAnimatorController.animationClips[i].name == "SceneQuestionSuccessFinished" || runtimeAnimatorController.animationClips[i].name == "SceneQuestionFailureFinished") {
-                    lengthOfAnimation = (float)runtimeAnimatorController.animationClips[i].length;
+                    lengthOfAnimation = runtimeAnimatorController.animationClips[i].length;
                     break;
                 }
             }
@@ -849,7 +849,7 @@ public class Scene : MonoBehaviour {
             RuntimeAnimatorController runtimeAnimatorController = sceneUIAnimator.runtimeAnimatorController;
             for (int i = 0; i < runtimeAnimatorController.animationClips.Length; i++) {
                 if (runtimeAnimatorController.animationClips[i].name == "SceneQuestionSuccessFinished" || runtimeAnimatorController.animationClips[i].name == "SceneQuestionFailureFinished") {
-                    lengthOfAnimation = (float)runtimeAnimatorController.animationClips[i].length;
+                    lengthOfAnimation = runtimeAnimatorController.animationClips[i].length;
                     break;
                 }
             }
@@ -1060,7 +1060,7 @@ public class Scene : MonoBehaviour {
     /// Asks for confirmation before skipping. The message shows scoreSkip as it is stored.
     /// </summary>
     public void skip() {
-        GameObject messaging = (GameObject)Instantiate(message);
+        GameObject messaging = Instantiate(message);
         messaging.GetComponent<Message>().setMessage("Voulez-vous vraiment passer cette question?\nVous allez perdre " + poiData.interactionData.questionData.scoreSkip + " points.", "OK", "Annuler", new OnMessageHandler(skipConfirmed));
     }
 
@@ -1072,7 +1072,7 @@ public class Scene : MonoBehaviour {
     }
 
     public void puzzleSkip() {
-        GameObject messaging = (GameObject)Instantiate(message);
+        GameObject messaging = Instantiate(message);
         messaging.GetComponent<Message>().setMessage("Voulez-vous vraiment passer ce puzzle?\nVous allez perdre " + poiData.interactionData.puzzleData.scoreSkip + " points.", "OK", "Annuler", new OnMessageHandler(puzzleSkipConfirmed));
     }
 
@@ -1089,24 +1089,22 @@ public class Scene : MonoBehaviour {
     /// </summary>
     public IEnumerator videoCameraCoroutine() {
         // take picture
-        VideoCamera videoCamera = videoCameraPlane.GetComponent<VideoCamera>();
         if (poiData.interactionData.videoCameraData.takePicture) {
             UIUtility.hideImage(sceneUI.videoCameraBottomImage);
             UIUtility.hideButton(sceneUI.videoCameraOkButton);
             yield return new WaitForSeconds(0.2f);
             ScreenCapture.CaptureScreenshot("photo.png", 1);
-            string picturePath = Application.persistentDataPath + "/photo.png";
             // CaptureScreenshot writes the file at the end of the frame, so this waits one frame
             // before the file is offered for upload.
             yield return new WaitForEndOfFrame();
 
             // confirm message before upload
             if (Player.instance.isValidated()) {
-                GameObject messaging = (GameObject)Instantiate(message);
+                GameObject messaging = Instantiate(message);
                 messaging.GetComponent<Message>().setMessage("Voulez-vous uploader votre photo en ligne?", "OK", "Annuler", new OnMessageHandler(uploadPhotoConfirmed));
             }
             else {
-                GameObject messaging = (GameObject)Instantiate(message);
+                GameObject messaging = Instantiate(message);
                 messaging.GetComponent<Message>().setMessage("Vous ne pouvez pas uploader votre photo car vous n'avez pas crée de profil.", "OK");
 
                 // close
@@ -1124,7 +1122,6 @@ public class Scene : MonoBehaviour {
     /// Declining closes it immediately.
     /// </summary>
     public void uploadPhotoConfirmed(System.Object sender, MessageHandlerArgs e) {
-        VideoCamera videoCamera = videoCameraPlane.GetComponent<VideoCamera>();
         if (e.ok) {
             string picturePath = Application.persistentDataPath + "/photo.png";
 
@@ -1133,13 +1130,13 @@ public class Scene : MonoBehaviour {
             httpConnection.StartCoroutine(httpConnection.uploadPicture("photo/" + pictureName, picturePath, (responseData) => {
                 if (responseData.status == "OK") {
                     string result = "Votre photo a bien été uploadée.";
-                    GameObject messaging1 = (GameObject)Instantiate(message);
-                    messaging1.GetComponent<Message>().setMessage(result, "OK");
+                    GameObject messaging = Instantiate(message);
+                    messaging.GetComponent<Message>().setMessage(result, "OK");
                 }
                 else if (responseData.status == "NOK") {
                     string result = string.Format("Erreur\n{0}", responseData.error);
-                    GameObject messaging2 = (GameObject)Instantiate(message);
-                    messaging2.GetComponent<Message>().setMessage(result, "OK");
+                    GameObject messaging = Instantiate(message);
+                    messaging.GetComponent<Message>().setMessage(result, "OK");
                 }
 
                 // close

@@ -41,7 +41,7 @@ public class Track : MonoBehaviour {
     }
 
     private void showMessage(string text) {
-        GameObject newMessage = Instantiate(message) as GameObject;
+        GameObject newMessage = Instantiate(message);
         newMessage.GetComponent<Message>().setMessage(text, "OK");
     }
 
@@ -62,7 +62,7 @@ public class Track : MonoBehaviour {
 
                 for (int i = 0; i < size; i++) {
                     string id = ids[i], name = names[i];
-                    GameObject newButton = Instantiate(trackButton) as GameObject;
+                    GameObject newButton = Instantiate(trackButton);
                     newButton.transform.SetParent(trackUI.trackSelectionContent.transform);
                     newButton.GetComponentInChildren<Text>().text = name;
                     newButton.GetComponent<Button>().onClick.AddListener(() => trackButtonClicked(id, name));
@@ -89,7 +89,7 @@ public class Track : MonoBehaviour {
         } else {
             text = "Le téléchargement de parcours est assez long et requiert une bonne connexion. Voulez-vous le faire maintenant?";
         }
-        GameObject newMessage = Instantiate(message) as GameObject;
+        GameObject newMessage = Instantiate(message);
         newMessage.GetComponent<Message>().setMessage(text, "OK", "Annuler", this.downloadTrackConfirmed);
     }
 
@@ -129,7 +129,7 @@ public class Track : MonoBehaviour {
         } else if (!Player.instance.isTrackReady()) {
             showMessage("Vous devez choisir un parcours avant de commencer l'aventure.");
         } else {
-            GameObject newMessage = Instantiate(message) as GameObject;
+            GameObject newMessage = Instantiate(message);
             newMessage.GetComponent<Message>().setMessage(string.Format("Voulez-vous télécharger la sauvegarde de votre progression en ligne du parcours '{0}'? Cela va écraser vos progressions locales.", Manager.instance.trackData.name), "OK", "Annuler", this.downloadTrackProgressConfirmed);
         }
     }

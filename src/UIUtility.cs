@@ -10,16 +10,16 @@ public static class UIUtility {
 	/// </summary>
 	public static Rect getPosition(GameObject gameObject, GameObject refGameObject){
 		
-		RectTransform trans2   = gameObject.GetComponent<RectTransform>();
+		RectTransform rectTransform = gameObject.GetComponent<RectTransform>();
 		RectTransform parentRect;
 		
 		if (refGameObject == null) {
-			return new Rect(trans2.position.x - trans2.rect.width*0.5f, Screen.height - trans2.position.y - trans2.rect.height*0.5f, trans2.rect.width, trans2.rect.height);
+			return new Rect(rectTransform.position.x - rectTransform.rect.width*0.5f, Screen.height - rectTransform.position.y - rectTransform.rect.height*0.5f, rectTransform.rect.width, rectTransform.rect.height);
 		}
 		
 		parentRect = refGameObject.GetComponent<RectTransform>();
 
-		return new Rect(trans2.position.x - trans2.rect.width*0.5f, parentRect.rect.height - trans2.position.y - trans2.rect.height*0.5f, trans2.rect.width, trans2.rect.height);
+		return new Rect(rectTransform.position.x - rectTransform.rect.width*0.5f, parentRect.rect.height - rectTransform.position.y - rectTransform.rect.height*0.5f, rectTransform.rect.width, rectTransform.rect.height);
 	}
 
     /// <summary>
