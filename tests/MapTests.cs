@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J18-J24: the map of track 1 ("Vieille ville", area 46.200..46.210 / 6.140..6.150), played through
+/// The map of track 1 ("Vieille ville", area 46.200..46.210 / 6.140..6.150), played through
 /// the host with GPS positions inside and outside its area.
 /// </summary>
 [Collection("game")]

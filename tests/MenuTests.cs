@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1, J4, J5, J7, J8, J9, J17, J32: start, menu, intro, debug and info, from the menu's buttons.
+/// Start, menu, intro, debug and info, from the menu's buttons.
 /// </summary>
 [Collection("game")]
 public class MenuTests {

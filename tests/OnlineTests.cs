@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J2, J3, J6, J10-J16 and J28's upload: the jobs that go through the server and FTP stand-ins.
+/// The jobs that go through the server and FTP stand-ins.
 /// </summary>
 [Collection("game")]
 public class OnlineTests {

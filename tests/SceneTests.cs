@@ -9,7 +9,7 @@ using UnityEngine.Video;
 using Xunit;
 
 /// <summary>
-/// J25-J31: the POI scene of track 1 ("Vieille ville"), played through the host as a player would.
+/// The POI scene of track 1 ("Vieille ville"), played through the host as a player would.
 /// </summary>
 [Collection("game")]
 public class SceneTests {

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J33, J34, J35: the helpers the jobs rest on, called as the game calls them.
+/// The helpers the jobs rest on, called as the game calls them.
 /// </summary>
 [Collection("game")]
 public class UtilityTests {
