@@ -156,6 +156,9 @@ public class MenuTests {
         game.Run("type debugPasswordInputField DEBUG_PASSWORD_PLACEHOLDER", "MenuUI debugPasswordButtonClicked", "MenuUI switchDebugModeButtonClicked",
             "type poiInputField 1", "MenuUI continueButtonClicked");
         Assert.DoesNotContain("Exception", game.Run("Message OKButtonClicked", "wait 1"));
+        // That visit left no fog of its own; the next one still reads a fog file.
+        game.Run("MapUI menuButtonClicked");
+        Assert.DoesNotContain("Exception", game.Run("MenuUI continueButtonClicked", "Message OKButtonClicked", "wait 1"));
     }
 
     [Fact]
