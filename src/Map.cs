@@ -244,17 +244,17 @@ public class Map : MonoBehaviour {
 			alphaMap = loadAlphaTexture (true);
 			break;
 		}
-		// A fresh or rebuilt fog is written at once, as the start branch does, so that the next
-		// visit finds the file even when this one leaves without saving (debug mode 2).
-		if (Player.instance.getLoadTrace () != 1) {
-			System.IO.File.WriteAllBytes(Application.persistentDataPath + "/alphaMap", alphaMap.EncodeToPNG());
-		}
-		Player.instance.setLoadTrace (1);
 
 		// Material 1 holds the fog alpha map, and the rest of this class reads the texture back
 		// from this slot.
 		meshRenderer.materials[1].mainTexture = alphaMap;
 		meshRenderer.materials [0].SetTexture ("_EmissionMap", gpsMap.mapImage);
+		// A fresh or rebuilt fog is saved at once, so that the next visit finds the file even
+		// when this one leaves without saving (debug mode 2).
+		if (Player.instance.getLoadTrace () != 1) {
+			saveAlphaTexture (false);
+		}
+		Player.instance.setLoadTrace (1);
 
 
 		// In debug mode 2 the resource texture is cleared to 0, fully revealed. Because the
